@@ -1,0 +1,26 @@
+namespace GP
+{
+    /// <summary>
+    /// Block types, meant for LevelData serialization.
+    /// </summary>
+    public enum BlockPersonality
+    {
+        //  0
+        FailureGerbil,
+        
+        //  1
+        Gerbil,
+
+        //  2
+        IronGerbil,
+
+        //  3
+        Letter,
+
+        //  4
+        Plank,
+
+        //  5
+        Flipper
+    }
+}
