@@ -6,10 +6,8 @@ using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Dynamics.Springs;
-using FarseerGames.FarseerPhysics.Mathematics;
 using FarseerGames.FarseerPhysics.Factories;
 using AdvancedCollections;
-using AdvancedTimers;
 using GP.Audio;
 using GP.Helpers;
 

@@ -12,13 +12,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
-using FarseerPhysics;
-using FarseerPhysics.Common;
 
 using GP;
 using GP.Audio;
-using GPPlayerNS;
 
 namespace GP
 {

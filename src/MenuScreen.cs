@@ -8,7 +8,6 @@ using GP.Audio;
 using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Collisions;
-using FarseerGames.FarseerPhysics.Interfaces;
 
 namespace GP
 {

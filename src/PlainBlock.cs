@@ -13,20 +13,9 @@ using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Factories;
-using FarseerGames.FarseerPhysics.Mathematics;
 
 using GP.Helpers;
 using GP.GUI;
-using GP.Collectibles;
-using GP.Levels;
-using GP.GameEntities.Pickups;
-using GP.GameEntities.Actors;
-using GP.GameEntities.Actors.Enemies;
-using GP.GameEntities.Blocks;
-using GP.GameEntities.Blocks.Gameplay;
-using GP.GameEntities.Blocks.Eyecaendy;
-using GP.Actors;
-using GP.SpriteSystem;
 
 namespace GP
 {

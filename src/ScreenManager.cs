@@ -12,10 +12,6 @@ namespace GP
 
 	using Anim2D;
 
-	using FarseerPhysics.Collision.Shapes;
-	using FarseerPhysics.Common;
-	using FarseerPhysics.Dynamics;
-	using FarseerPhysics.Factories;
 
 	using SpriteSheetRuntime;
 	using GP.Audio;
