@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Media;
 
 using EasyStorage;
+using ProjectMercury;
 
 using GP.Audio;
 

@@ -322,7 +322,6 @@ namespace GP
             _camera = (Camera)Game1.GameServices.GetService(typeof(Camera));
             _sharedSaveDevice = (Game1.GameServices.GetService(typeof(EasyStorage.SharedSaveDevice)) as EasyStorage.SharedSaveDevice);
             
-			this._videoplayer = new VideoPlayer();
 
         }
 
@@ -456,15 +455,15 @@ namespace GP
             int seed = RandomHelper.NextInt(0, 4);
 
             if (seed == 0 )
-                return new Color((byte)109, (byte)187, (byte)75, 180);
+                return new Color((byte)109, (byte)187, (byte)75, (byte)180);
             if (seed == 1)
-                return new Color((byte)103, (byte)255, (byte)219, 180);
+                return new Color((byte)103, (byte)255, (byte)219, (byte)180);
             if (seed == 2)
-                return new Color((byte)224, (byte)224, (byte)224, 180);
+                return new Color((byte)224, (byte)224, (byte)224, (byte)180);
             if (seed == 3)
-                return new Color((byte)222, (byte)174, (byte)12, 180);
+                return new Color((byte)222, (byte)174, (byte)12, (byte)180);
             else
-                return new Color((byte)151, (byte)165, (byte)88, 180);
+                return new Color((byte)151, (byte)165, (byte)88, (byte)180);
 
 
         }

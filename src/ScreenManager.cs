@@ -569,7 +569,7 @@ namespace GP
             int ty = height / 3;
             // Both sides use a third of the width, so the target is square. For example, a
             // 1280x720 back buffer gives 426x426.
-            this._offscreenRenderTarget = new RenderTarget2D(this.GraphicsDevice, tx, tx, 1, format);
+            this._offscreenRenderTarget = new RenderTarget2D(this.GraphicsDevice, tx, tx, false, format, DepthFormat.None);
             // The rectangle is read back from the created target, so it always matches the
             // target's real size.
             this._offscreenRenderTargetRectangle = new Rectangle(0, 0, this._offscreenRenderTarget.Width, this._offscreenRenderTarget.Height);
@@ -876,7 +876,7 @@ namespace GP
 
             this._spriteBatch.Draw(this.blankTexture,
                              new Rectangle(0, 0, Game1.ScreenX, Game1.ScreenY),
-                             new Color(0, 0, 0, (byte)alpha));
+                             new Color((byte)0, (byte)0, (byte)0, (byte)alpha));
 
             this._spriteBatch.End();
         }

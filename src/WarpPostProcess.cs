@@ -93,59 +93,35 @@ namespace GP
                                                         int numberLevels, 
                                                         SurfaceFormat surface)
         {
-            MultiSampleType multiSampleType = device.PresentationParameters.MultiSampleType;
+            int multiSampleType = device.PresentationParameters.MultiSampleCount;
+            SurfaceFormat supportedFormat;
+            DepthFormat supportedDepthFormat;
+            int supportedMultiSampleCount;
 
-            if (!GraphicsAdapter.DefaultAdapter.CheckDeviceFormat(
-                DeviceType.Hardware,
-                GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Format,
-                TextureUsage.None,
-                QueryUsages.None,
-                ResourceType.RenderTarget,
-                surface))
+            GraphicsAdapter.DefaultAdapter.QueryRenderTargetFormat(device.GraphicsProfile, surface,
+                DepthFormat.None, multiSampleType, out supportedFormat, out supportedDepthFormat, out supportedMultiSampleCount);
+            if (supportedFormat != surface)
             {
                 // The multisample type is only checked when the requested format is supported.
                 surface = device.DisplayMode.Format;
             }
-            else if (!GraphicsAdapter.DefaultAdapter.
-                        CheckDeviceMultiSampleType(DeviceType.Hardware, 
-                                                   surface, 
-                                                   device.PresentationParameters.IsFullScreen, 
-                                                   multiSampleType))
+            else if (supportedMultiSampleCount != multiSampleType)
             {
-                multiSampleType = MultiSampleType.None;
+                multiSampleType = 0;
             }
             int width;
             int height;
             CheckTextureSize(device.PresentationParameters.BackBufferWidth, device.PresentationParameters.BackBufferHeight, out width, out height);
-            return new RenderTarget2D(device, width, height, numberLevels, surface, multiSampleType, 0);
+            return new RenderTarget2D(device, width, height, numberLevels != 1, surface, DepthFormat.None, multiSampleType, RenderTargetUsage.DiscardContents);
         }
         public static bool CheckTextureSize(int width, int height, out int newwidth, out int newheight)
         {
-            bool resized = false;
-            GraphicsDeviceCapabilities caps = GraphicsAdapter.DefaultAdapter.GetCapabilities(DeviceType.Hardware);
-            if (caps.TextureCapabilities.RequiresPower2)
-            {
-                resized = true;
-                // Rounds each side up to a power of two, e.g. 1280 gives log2 ≈ 10.32, ceil 11, so
-                // 2048. A side of 720 becomes 1024.
-                double cal = Math.Ceiling(Math.Log((double)width) / Math.Log((double)2));
-                width = (int)Math.Pow((double)2, cal);
-                cal = Math.Ceiling(Math.Log((double)height) / Math.Log((double)2));
-                height = (int)Math.Pow((double)2, cal);
-            }
-            if (caps.TextureCapabilities.
-                RequiresSquareOnly)
-            {
-                resized = true;
-                // Takes the larger side, e.g. 2048x1024 becomes 2048x2048. The result is then
-                // clamped to the device maximum.
-                width = Math.Max(width, height);
-                height = width;
-            }
-            newwidth = Math.Min(caps.MaxTextureWidth, width);
-            newheight = Math.Min(caps.MaxTextureHeight, height);
-            // True whenever either requirement applied, even if the size did not change.
-            return resized;
+            // MonoGame's profiles need neither power-of-two nor square render targets; only the
+            // maximum size applies (4096 on HiDef, 2048 on Reach). Nothing is ever resized.
+            int maxTextureSize = GraphicsAdapter.DefaultAdapter.IsProfileSupported(GraphicsProfile.HiDef) ? 4096 : 2048;
+            newwidth = Math.Min(maxTextureSize, width);
+            newheight = Math.Min(maxTextureSize, height);
+            return false;
         }
         public void UnloadContent()
         {
