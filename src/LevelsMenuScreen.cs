@@ -420,7 +420,7 @@ namespace GP
             SpriteFont spriteFont = ScreenManager.SpriteFonts.MenuSpriteFont;
 
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             //Draw the panel
             Color panelFadeColor = Dashboard.levelsMenu_BigPanelColor;

@@ -663,7 +663,7 @@ namespace GP
             }
             else
             {
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 fadeAlpha = TransitionAlpha;
             }
             

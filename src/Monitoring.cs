@@ -106,7 +106,7 @@ namespace GP
             string version = string.Format("ver: {0}", "2.0");
             string msPerFrame = string.Format("ms:  {0}", averageMilliSecondsPerFrame);
             
-            _spriteBatch.Begin();
+            _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             //draw the monitor content
             if (_displaySafeAreaAlso == true)
