@@ -255,6 +255,11 @@ namespace GP
       _physicsAudioReadyToPlay = false;
     }
 
+    public virtual void Load(Texture2D texture)
+    {
+      Load(texture, null);
+    }
+
     public void Load(Texture2D texture, Vector2? useThisNonCenterOrigin, AppearanceType appearanceType)
     {
       Load(texture, useThisNonCenterOrigin);

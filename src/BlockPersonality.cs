@@ -7,6 +7,9 @@ namespace GP
     {
         //  0
         FailureGerbil,
+        // The red gerbil that fails the level when hit: Block and GameplayScreen name it so
+        Enemy = FailureGerbil,
+        RedFailure = FailureGerbil,
         
         //  1
         Gerbil,

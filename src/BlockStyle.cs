@@ -14,6 +14,7 @@ namespace GP
         /// </summary>
         Circle,
         Pyramid,
+        Prism = Pyramid,
         Path, 
     }
 }

@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 using ProjectMercury;     //invoking GPU-based particle systems/effects
 using ProjectMercury.Renderers; //invoking GPU-based particle systems/effects
+using GP.Helpers;
 
 namespace GP
 {

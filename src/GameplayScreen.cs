@@ -403,6 +403,7 @@ namespace GP
 
             // Load Weapons (Content sets are separated only to avoid large Load() statements)
             Slingshot.Load(this.ScreenManager.ContentManager);
+            _bulletHoleManager = new BulletHoleManager(50, this, _screenManager);
 
             // Load shaders
             _waterEffect = this.ScreenManager.ContentManager.Load<Effect>(@"Content/Shaders/Water");

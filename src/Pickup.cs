@@ -115,7 +115,7 @@ namespace GP
                     throw new Exception("Pickup type not known");
             }
 
-            base.Load(_texture);
+            base.Load(_texture, null);
 
             //Adjust our origin slightly so that things can hang on it a bit better
             //Not our body though, which remains in tact for physics & input calculations
@@ -156,7 +156,7 @@ namespace GP
         {
             if (other.Body.IsGameplayRelevant)
             {
-                FXManager _fxManager = _screenManager.EffectsManager; 
+                EffectsManager _fxManager = _screenManager.EffectsManager; 
 
            
                 //start: Effects

@@ -288,7 +288,7 @@ namespace GP.Audio
 
             //alarm
             _soundItems.Add(
-                SoundItemID.AlarmDefault,
+                SoundItemID.Alarm,
                 new SoundItem()
                 {
                     PitchVariance = 1f,
@@ -302,7 +302,7 @@ namespace GP.Audio
 
             //bomb bounces
             _soundItems.Add(
-                SoundItemID.BombBounce,
+                SoundItemID.BombRegen,
                 new SoundItem()
                 {
                     PitchVariance = 0.1f,
@@ -315,7 +315,7 @@ namespace GP.Audio
 
             //bomb place
             _soundItems.Add(
-                SoundItemID.PlaceBombBlock,
+                SoundItemID.BombPlace,
                 new SoundItem()
                 {
                     PitchVariance = 0.15f,
@@ -343,7 +343,7 @@ namespace GP.Audio
 
             //Marker idles
             _soundItems.Add(
-                SoundItemID.MarkerIdle,
+                SoundItemID.BlockMarkerPop,
                 new SoundItem()
                 {
                     PitchVariance = 0.1f,
@@ -374,7 +374,7 @@ namespace GP.Audio
 
             //Block Anticipation
             _soundItems.Add(
-                SoundItemID.BlockAnticipation,
+                SoundItemID.BlockRope,
                 new SoundItem()
                 {
                     PitchVariance = 0.1f,
@@ -408,7 +408,7 @@ namespace GP.Audio
             
             //block match
             _soundItems.Add(
-                SoundItemID.BlockMatch,
+                SoundItemID.BlockScoreEffect,
                 new SoundItem()
                 {
                     PitchVariance = 0.1f,
@@ -422,7 +422,7 @@ namespace GP.Audio
 
             //block match
             _soundItems.Add(
-                SoundItemID.BlockMatchSuper,
+                SoundItemID.BlockScoreHighCombo,
                 new SoundItem()
                 {
                     PitchVariance = 0.1f,
@@ -436,7 +436,7 @@ namespace GP.Audio
                 });
 
             _soundItems.Add(
-                SoundItemID.BlockMatchMid,
+                SoundItemID.BlockScoreVoice,
                 new SoundItem()
                 {
                     PitchVariance = 0.2f,
@@ -451,7 +451,7 @@ namespace GP.Audio
 
             //Bash
             _soundItems.Add(
-                SoundItemID.Bash,
+                SoundItemID.CollisionWeak,
                 new SoundItem()
                 {
                     PitchVariance = 1f,
@@ -464,7 +464,7 @@ namespace GP.Audio
                 });
 
             _soundItems.Add(
-                SoundItemID.CollisionBodyHit,
+                SoundItemID.CollisionMedium,
                 new SoundItem()
                 {
                     PitchVariance = 1f,
@@ -481,7 +481,7 @@ namespace GP.Audio
                 });
 
             _soundItems.Add(
-                SoundItemID.CollisionCrash,
+                SoundItemID.CollisionStrong,
                 new SoundItem()
                 {
                     PitchVariance = 1f,
@@ -508,7 +508,7 @@ namespace GP.Audio
 
             //Exploding Ball
             _soundItems.Add(
-                SoundItemID.BlockBomb,
+                SoundItemID.Explosion,
                 new SoundItem()
                 {
                     PitchVariance = 1f,
@@ -523,7 +523,7 @@ namespace GP.Audio
 
             //Hissing bomb
             _soundItems.Add(
-                SoundItemID.BlockBombHiss,
+                SoundItemID.Hiss,
                 new SoundItem()
                 {
                     PitchVariance = 0f,
@@ -536,7 +536,7 @@ namespace GP.Audio
                 });
             
             _soundItems.Add(
-                SoundItemID.Flora,
+                SoundItemID.Harp,
                 new SoundItem()
                 {
                     PitchVariance = 0.01f,
@@ -552,7 +552,7 @@ namespace GP.Audio
 
             //Gun
             _soundItems.Add(
-                SoundItemID.BlockGun,
+                SoundItemID.BulletFire,
                 new SoundItem()
                 {
                     PitchVariance = 0.1f,
@@ -581,7 +581,7 @@ namespace GP.Audio
                 Game.Content.Load<SoundEffect>("Audio/Menus/led_tick_01"), 0f);
 
             _soundItems.Add(
-                SoundItemID.MedalAppear,
+                SoundItemID.MenuMedalAppear,
                 new SoundItem()
                 {
                     PitchVariance = 0.1f,
@@ -594,7 +594,7 @@ namespace GP.Audio
 
             //Rope Swings
             _soundItems.Add(
-                SoundItemID.RopeLatch,
+                SoundItemID.RopeAttach,
                 new SoundItem()
                 {
                     PitchVariance = 0.1f,
@@ -631,7 +631,7 @@ namespace GP.Audio
                 });
 
             _soundItems.Add(
-                SoundItemID.RopeLetGo,
+                SoundItemID.RopeRelease,
                 new SoundItem()
                 {
                     PitchVariance = 0.5f,
@@ -818,6 +818,19 @@ namespace GP.Audio
                     _timerForAudioPolls = .7f;
                 }
             }
+        }
+
+        /// <summary>
+        /// Plays a SoundEffect at full volume, unchanged pitch, centred.
+        /// </summary>
+        public void PlaySound(SoundItemID soundID)
+        {
+            PlaySound(soundID, 1f, 0f, 0f);
+        }
+
+        public void PlaySound(SoundItemID soundID, float volume)
+        {
+            PlaySound(soundID, volume, 0f, 0f);
         }
 
         /// <summary>
