@@ -68,8 +68,8 @@ namespace GP
         /// </summary>
         public static readonly Vector2 HUD_PlayTimerLocation = new Vector2(633, 110);
 
-        public static readonly Color ThresholdLineColor = Color.LimeGreen;
-        public static readonly Color ThresholdLineBorderColor = new Color(0, 90, 0, 180);
+        public static readonly Color ThresholdLineColor = Color.Yellow;
+        public static readonly Color ThresholdLineBorderColor = new Color(120, 100, 0, 180);
 
         /// <summary>
         /// The level editor's default fill; items left at it take GameDefaultPrimitiveColor.
