@@ -1,7 +1,6 @@
 #region Using Statements
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -24,6 +23,10 @@ namespace GP
         private string _text;
 
         private const int _margin = 64;
+        /// <summary>
+        /// Characters of the details font that fit across the screen between the margins.
+        /// </summary>
+        private const int _lineLength = 140;
 
         #endregion
 
@@ -48,37 +51,8 @@ namespace GP
         {
             _spriteBatch = new SpriteBatch(GraphicsDevice);
             _font = Content.Load<SpriteFont>("Fonts/DetailsFont");
-            _text = WordWrap("The game has stopped with an error. Press Back or Escape to quit.\n\n" + _exception, 1280 - 2 * _margin);
-        }
-
-        /// <summary>
-        /// Breaks each line so it fits maxWidth pixels, at the last space that fits or, in a word
-        /// too long for a line, anywhere. Characters the font lacks become '?'.
-        /// </summary>
-        private string WordWrap(string text, float maxWidth)
-        {
-            text = new string(text.Replace("\r", "").Select(c => c == '\n' || _font.Characters.Contains(c) ? c : '?').ToArray());
-
-            string wrapped = "";
-            foreach (string line in text.Split('\n'))
-            {
-                string rest = line;
-                while (_font.MeasureString(rest).X > maxWidth)
-                {
-                    int length = rest.Length - 1;
-                    while (length > 1 && _font.MeasureString(rest.Substring(0, length)).X > maxWidth)
-                        length--;
-
-                    int space = rest.LastIndexOf(' ', length);
-                    if (space > 0)
-                        length = space;
-
-                    wrapped += rest.Substring(0, length) + "\n";
-                    rest = rest.Substring(length).TrimStart(' ');
-                }
-                wrapped += rest + "\n";
-            }
-            return wrapped;
+            foreach (string line in ("The game has stopped with an error. Press Back or Escape to quit.\n\n" + _exception).Replace("\r", "").Split('\n'))
+                _text += string.Join("\n", line.WordWrapAsList(_lineLength)) + "\n";
         }
 
         #endregion
