@@ -52,52 +52,30 @@ namespace GP
     /// </summary>
     public bool GetCustomProperty(string propertyName, ref Vector2 vect)
     {
-      if (CustomProperties.ContainsKey(propertyName) && CustomProperties[propertyName].type == typeof(Vector2))
-      {
-        vect = (Vector2)CustomProperties[propertyName].value;
-        return true;
-      }
-      return false;
+      return CustomProperties.GetValue(propertyName, ref vect);
     }
     public bool GetCustomProperty(string propertyName, ref bool b)
     {
-      if (CustomProperties.ContainsKey(propertyName) && CustomProperties[propertyName].type == typeof(bool))
-      {
-        b = (bool)CustomProperties[propertyName].value;
-        return true;
-      }
-      return false;
+      return CustomProperties.GetValue(propertyName, ref b);
     }
     public bool GetCustomProperty(string propertyName, ref Color col)
     {
-      if (CustomProperties.ContainsKey(propertyName) && CustomProperties[propertyName].type == typeof(Color))
-      {
-        col = (Color)CustomProperties[propertyName].value;
-        return true;
-      }
-      return false;
+      return CustomProperties.GetValue(propertyName, ref col);
     }
     public bool GetCustomProperty(string propertyName, ref string str)
     {
-      if (CustomProperties.ContainsKey(propertyName) && CustomProperties[propertyName].type == typeof(string))
-      {
-        str = (string)CustomProperties[propertyName].value;
-        return true;
-      }
-      return false;
+      return CustomProperties.GetValue(propertyName, ref str);
     }
     /// <summary>
     /// GLEED2D has no float type: a float is stored as a Vector2 and read from its X.
     /// </summary>
     public bool GetCustomProperty(string propertyName, ref float floater)
     {
-      if (CustomProperties.ContainsKey(propertyName) && CustomProperties[propertyName].type == typeof(Vector2))
-      {
-        Vector2 v = (Vector2)CustomProperties[propertyName].value;
-        floater = v.X;
-        return true;
-      }
-      return false;
+      Vector2 v = Vector2.Zero;
+      if (!CustomProperties.GetValue(propertyName, ref v))
+        return false;
+      floater = v.X;
+      return true;
     }
   }
 }

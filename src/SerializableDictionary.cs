@@ -18,6 +18,17 @@ namespace GP
   /// </summary>
   public class SerializableDictionary : Dictionary<string, CustomProperty>, IXmlSerializable
   {
+    /// <summary>
+    /// Sets value and returns true only when the property exists and is stored as a T; otherwise
+    /// value is left unchanged and false is returned.
+    /// </summary>
+    public bool GetValue<T>(string name, ref T value)
+    {
+      if (!ContainsKey(name) || this[name].type != typeof(T))
+        return false;
+      value = (T)this[name].value;
+      return true;
+    }
     public XmlSchema GetSchema()
     {
       return null;
