@@ -149,12 +149,13 @@ namespace GP
         }
 
         /// <summary>
-        /// Only bodies flagged IsGameplayRelevant collect the item; anything else touches it with
-        /// no effect. Returns true whether or not the item was collected.
+        /// Only bodies flagged IsGameplayRelevant collect the item, and only while it is still
+        /// active; anything else touches it with no effect. Returns true whether or not the item
+        /// was collected.
         /// </summary>
         protected override bool OnEnterCollision(Geom self, Geom other, ContactList contactList)
         {
-            if (other.Body.IsGameplayRelevant)
+            if (_isActive && other.Body.IsGameplayRelevant)
             {
                 EffectsManager _fxManager = _screenManager.EffectsManager; 
 
