@@ -96,10 +96,12 @@ namespace GP
 
         /// <summary>
         /// Camera position is the world point at the top left of the screen. A landscape level is
-        /// the screen itself; a portrait level scrolls down with the cursor to show Y 0 to 1080.
+        /// the screen, and the view follows the cursor up to 100 to either side, far enough to
+        /// read the tutorial texts that begin left of 0; a portrait level scrolls down with the
+        /// cursor to show Y 0 to 1080.
         /// </summary>
-        public static readonly Vector2 CameraTopLeftClamp_Landscape = Vector2.Zero;
-        public static readonly Vector2 CameraBottomRightClamp_Landscape = Vector2.Zero;
+        public static readonly Vector2 CameraTopLeftClamp_Landscape = new Vector2(-100, 0);
+        public static readonly Vector2 CameraBottomRightClamp_Landscape = new Vector2(100, 0);
         public static readonly Vector2 CameraTopLeftClamp_Portrait = Vector2.Zero;
         public static readonly Vector2 CameraBottomRightClamp_Portrait = new Vector2(0, 360);
 
