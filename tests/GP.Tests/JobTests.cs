@@ -201,41 +201,69 @@ namespace GP.Tests
             });
         }
 
-        [Fact]
-        public void LevelFileFromTheCommandLineIsPlayedInPlaceOfThePickedSiteAndFailsWhenItsBombsAreSpent()
+        /// <summary>
+        /// Plays with this level text as the level file given on the command line (Game1 keeps
+        /// the file name the program passes it).
+        /// </summary>
+        void WithLevelFile(string levelText, Action play)
         {
             string file = Path.GetTempFileName();
-            // the rope's Vector2 (1, 0) becomes a FailureTime of 1 s, leaving three bombs
-            File.WriteAllText(file, File.ReadAllText("Content/LevelData/Familiar Tools.xml")
-                .Replace("Familiar Tools", "From The Editor").Replace("\"Ropes\"", "\"FailureTime\""));
+            File.WriteAllText(file, levelText);
             FieldInfo levelFilename = typeof(Game1).GetField("_levelFilename", BindingFlags.NonPublic | BindingFlags.Static);
             levelFilename.SetValue(null, file);
             try
             {
-                G.Do(() =>
-                {
-                    G.Repo.DeleteAndRecreateSaveFile();
-                    G.Repo.LevelLastPlayed = 1;
-                    GameScreen sites = GameFixture.New("LevelsMenuScreen");
-                    G.Show(null, sites);
-                    GameFixture.Press(sites, "Right Enter");     // site 2
-                    Assert.True(G.RunUntil(() => G.Top is GameplayScreen, 5));
-                    GameplayScreen game = (GameplayScreen)G.Top;
-                    Assert.Equal("From The Editor", game.CurrentLevelTitle);
-                    Assert.Equal(1, G.Repo.LevelLastPlayed);
-
-                    GameFixture.MoveCursor(game, new Vector2(150, 150));   // far from the gerbil
-                    GameFixture.Press(game, "A A A");
-                    Assert.True(G.RunUntil(() => TopName == "MessageLevelEndScreen", 15));
-                    Assert.Equal(LevelStatus.Failed, game.LevelStatus);
-                    Assert.Equal(LevelCompletionStatus.Unlocked, G.Repo.GetLevelStatus(2));
-                });
+                G.Do(play);
             }
             finally
             {
                 levelFilename.SetValue(null, "");
                 File.Delete(file);
             }
+        }
+
+        static string FamiliarTools => File.ReadAllText("Content/LevelData/Familiar Tools.xml");
+
+        [Fact]
+        public void LevelFileFromTheCommandLineIsPlayedInPlaceOfThePickedSiteAndFailsWhenItsBombsAreSpent()
+        {
+            // the rope's Vector2 (1, 0) becomes a FailureTime of 1 s, leaving three bombs
+            WithLevelFile(FamiliarTools.Replace("Familiar Tools", "From The Editor").Replace("\"Ropes\"", "\"FailureTime\""), () =>
+            {
+                G.Repo.DeleteAndRecreateSaveFile();
+                G.Repo.LevelLastPlayed = 1;
+                GameScreen sites = GameFixture.New("LevelsMenuScreen");
+                G.Show(null, sites);
+                GameFixture.Press(sites, "Right Enter");     // site 2
+                Assert.True(G.RunUntil(() => G.Top is GameplayScreen, 5));
+                GameplayScreen game = (GameplayScreen)G.Top;
+                Assert.Equal("From The Editor", game.CurrentLevelTitle);
+                Assert.Equal(1, G.Repo.LevelLastPlayed);
+
+                GameFixture.MoveCursor(game, new Vector2(150, 150));   // far from the gerbil
+                GameFixture.Press(game, "A A A");
+                Assert.True(G.RunUntil(() => TopName == "MessageLevelEndScreen", 15));
+                Assert.Equal(LevelStatus.Failed, game.LevelStatus);
+                Assert.Equal(LevelCompletionStatus.Unlocked, G.Repo.GetLevelStatus(2));
+            });
+        }
+
+        [Fact]
+        public void AGerbilFallingThroughAPickupCollectsOneItem()
+        {
+            // the gerbil starts in the air above a rope pickup; the site gives one rope
+            WithLevelFile(FamiliarTools.Replace("<X>610</X><Y>320</Y>", "<X>170</X><Y>100</Y>").Replace("<Layer Name=\"Draw_Foreground\"",
+                "<Layer Name=\"Pickups\"><Items><Item xsi:type=\"RectangleItem\" Name=\"Pickup_Rope\"><Position><X>180</X><Y>300</Y></Position>"
+                + "<CustomProperties><Property Name=\"PickupType\" Type=\"string\"><string>Rope</string></Property></CustomProperties>"
+                + "<Width>40</Width><Height>40</Height></Item></Items></Layer><Layer Name=\"Draw_Foreground\""), () =>
+            {
+                GameplayScreen game = new GameplayScreen(1);
+                G.Show(PlayerIndex.One, game);
+                FieldInfo ropes = typeof(GameplayScreen).GetField("_ropesLeft_Backer", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True(G.RunUntil(() => (int)ropes.GetValue(game) > 1, 5));
+                G.RunUntil(() => false, 1);
+                Assert.Equal(2, (int)ropes.GetValue(game));
+            });
         }
 
         [Fact]
