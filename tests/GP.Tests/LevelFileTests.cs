@@ -31,17 +31,7 @@ namespace GP.Tests
             }
         }
 
-        static readonly string Src = FindSrc();
-
-        static string FindSrc()
-        {
-            DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "src", "LevelRepository.cs")))
-            {
-                dir = dir.Parent;
-            }
-            return Path.Combine(dir.FullName, "src");
-        }
+        static readonly string Src = GameFixture.Src;
 
         /// <summary>
         /// The level names in LevelRepository.Initialize, in order: they name the files, the medal
