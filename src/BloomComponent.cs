@@ -78,11 +78,18 @@ namespace GP
         /// </summary>
         private void DrawFullscreenQuad(Texture2D texture, RenderTarget2D renderTarget, Effect effect)
         {
-            GraphicsDevice.SetRenderTarget(renderTarget);
+            GraphicsDevice.SetRenderTarget(0, renderTarget);
             Viewport viewport = GraphicsDevice.Viewport;
-            _spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque, null, null, null, effect);
+            effect.Begin();
+            _spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
+
+            EffectPass pass = effect.CurrentTechnique.Passes[0];
+            pass.Begin();
             _spriteBatch.Draw(texture, new Rectangle(0, 0, viewport.Width, viewport.Height), Color.White);
+            pass.End();
+
             _spriteBatch.End();
+            effect.End();
         }
 
         /// <summary>

@@ -89,7 +89,7 @@ namespace GP
             // The base screen draws first, so the controls image appears on top of it.
             base.Draw(gameTime);
 
-            sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+            sb.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
             Color panelcolor = Color.White;
             // The image fades with the screen transition.
             panelcolor.A = TransitionAlpha;           

@@ -71,7 +71,7 @@ namespace GP
         {
             GraphicsDevice.Clear(Color.Black);
 
-            _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+            _spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
             _spriteBatch.DrawString(_font, _text, new Vector2(_margin, _margin / 2), Color.White);
             _spriteBatch.End();
 

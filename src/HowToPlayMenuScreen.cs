@@ -58,7 +58,7 @@ namespace GP
 - You can travel inside green pipes.
 - Lots more tips at www.game-tips.example";
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
             float helpLetterScale = 0.79f;
             Color helpTextColor = Color.LightBlue;

@@ -420,7 +420,7 @@ namespace GP
             SpriteFont spriteFont = ScreenManager.SpriteFonts.MenuSpriteFont;
 
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
             //Draw the panel
             Color panelFadeColor = Dashboard.levelsMenu_BigPanelColor;

@@ -388,7 +388,7 @@ namespace GP
                     if (_menuTitle != null && _menuTitle.Length > 30)
                         letterScale = 1.1f;
 
-                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
                     Vector2 titlePosition = new Vector2(633, 110);
                     // Half the measured size centres the title on (633, 110).
@@ -430,7 +430,7 @@ namespace GP
                 }
             }
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
             // Draw each menu entry in turn.
             for (int i = 0; i < _menuEntries.Count; i++)

@@ -151,7 +151,7 @@ namespace GP
             }
             else
             {
-                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
             }
 
             Color fadeColor = Color.White;

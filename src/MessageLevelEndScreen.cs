@@ -663,7 +663,7 @@ namespace GP
             }
             else
             {
-                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
                 fadeAlpha = TransitionAlpha;
             }
             

@@ -106,7 +106,7 @@ namespace GP
             string version = string.Format("ver: {0}", "2.0");
             string msPerFrame = string.Format("ms:  {0}", averageMilliSecondsPerFrame);
             
-            _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+            _spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
             //draw the monitor content
             if (_displaySafeAreaAlso == true)

@@ -45,7 +45,7 @@ namespace GP
             textColor.A = TransitionAlpha;
 
             // Centred across the screen, below the title.
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
             spriteBatch.DrawString(font, message, new Vector2((Game1.ScreenX - font.MeasureString(message).X) / 2, 300), textColor);
             spriteBatch.End();
         }

@@ -797,7 +797,7 @@ namespace GP
             col.A = alpha;
 
 
-            this._spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+            this._spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
             this._spriteBatch.Draw(this._backgroundFadeTextureCurrent,
                 new Vector2(Game1.ScreenX / 2, Game1.ScreenY / 2), null, col,
@@ -872,7 +872,7 @@ namespace GP
         {
             // The int is cast to a byte, so only its low eight bits are kept: 256 draws fully
             // transparent and 300 draws as 44. This method also calls Begin and End itself.
-            this._spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+            this._spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
             this._spriteBatch.Draw(this.blankTexture,
                              new Rectangle(0, 0, Game1.ScreenX, Game1.ScreenY),
