@@ -1,7 +1,7 @@
 // Small working replacement for EasyStorage's SharedSaveDevice (an XNA 3.1 storage library that is
-// not available). The "storage device" is a per-user folder named after the container: under
-// $XDG_DATA_HOME (~/.local/share) by default, or under the folder in the environment variable
-// SAVE_DEVICE_ROOT when it is set (tests use this). Saves and loads run synchronously on real files.
+// not available). The "storage device" is a per-user folder named after the container, under
+// LocalApplicationData, which follows $XDG_DATA_HOME (~/.local/share by default; tests set it).
+// Saves and loads run synchronously on real files.
 using System;
 using System.IO;
 using Microsoft.Xna.Framework;
@@ -56,9 +56,7 @@ namespace EasyStorage
         /// </summary>
         public void PromptForDevice()
         {
-            string root = Environment.GetEnvironmentVariable("SAVE_DEVICE_ROOT");
-            if (string.IsNullOrEmpty(root))
-                root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
+            string root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 
             _folder = Path.Combine(root, _containerName);
             Directory.CreateDirectory(_folder);
@@ -92,9 +90,6 @@ namespace EasyStorage
 
         string PathOf(string fileName)
         {
-            if (_folder == null)
-                throw new InvalidOperationException("No storage device has been selected.");
-
             return Path.Combine(_folder, fileName);
         }
     }

@@ -15,8 +15,7 @@ namespace Microsoft.Xna.Framework.Graphics
     /// <summary>XNA 3.1 device-state saving; MonoGame's SpriteBatch always sets its own state.</summary>
     public enum SaveStateMode
     {
-        None,
-        SaveState
+        None
     }
 
     /// <summary>XNA 3.1 shader model.</summary>
@@ -116,7 +115,6 @@ namespace Microsoft.Xna.Framework
             /// </summary>
             public ShaderProfile MinimumPixelShaderProfile
             {
-                get { return ShaderProfile.PS_2_0; }
                 set { }
             }
         }

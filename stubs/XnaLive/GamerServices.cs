@@ -42,9 +42,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public enum GamerPrivilegeSetting
     {
-        Blocked,
-        FriendsOnly,
-        Everyone
+        Blocked
     }
 
     public class GamerPrivileges

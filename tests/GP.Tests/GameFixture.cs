@@ -37,7 +37,7 @@ namespace GP.Tests
 
         public GameFixture()
         {
-            Environment.SetEnvironmentVariable("SAVE_DEVICE_ROOT", _root);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _root);
             SaveFile = Path.Combine(_root, "GerbilPhysicsAdvanced", "highscores.xml");
             // the build copies Content/ (with the level files) here, as beside the game
             Environment.CurrentDirectory = AppContext.BaseDirectory;
