@@ -255,7 +255,7 @@ namespace GP
       _physicsAudioReadyToPlay = false;
     }
 
-    public virtual void Load(Texture2D texture)
+    public void Load(Texture2D texture)
     {
       Load(texture, null);
     }

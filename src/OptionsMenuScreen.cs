@@ -9,7 +9,8 @@ namespace GP
     /// <summary>
     /// "Help &amp; Options": opens How To Play, Controls, Credits and the "Change Settings" page,
     /// which is this class again with the settings entries. A setting's entry shows its current
-    /// value and toggles it when selected; settings are saved at once.
+    /// value and toggles it when selected. Each change saves the options at once, but
+    /// LevelRepository.SaveOptions keeps only Use Mouse and the volumes.
     /// </summary>
     internal class OptionsMenuScreen : MenuScreen
     {

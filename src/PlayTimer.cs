@@ -77,7 +77,7 @@ namespace GP
         public override void Draw(float elapsedTime, SpriteBatch spriteBatch, SpriteFont spriteFont, byte drawAlpha)
         {
             Color color = Color.Wheat;
-            color.A = (byte)(drawAlpha * (_appearanceController != null ? _appearanceController.Alpha : 1f));
+            color.A = (byte)(drawAlpha * _appearanceController.Alpha);
 
             string text = PlayTimeDisplayStringAsFloat.ToTimeStringHHMMSSs();
             spriteBatch.DrawString(spriteFont, text, _position, color, 0f, spriteFont.MeasureString(text) / 2f,
