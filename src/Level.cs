@@ -93,12 +93,10 @@ namespace GP
     {
       foreach (Layer layer in Layers)
       {
-        foreach (Item i in layer.Items)
+        Item i = layer.GetItemByName(name);
+        if (i != null)
         {
-          if (i.Name == name)
-          {
-            return i;
-          }
+          return i;
         }
       }
       return null;
