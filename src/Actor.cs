@@ -612,7 +612,7 @@ namespace GP
         if (closestPoint != Vector2.Zero)  // then this object falls within the blast zone and shoukd be shot off
         { 
           Vector2 forceVector = Vector2.Subtract(geom.Body.Position, explosionPosition);  // make a vector, 2 points
-          if (Single.IsNaN(forceVector.X) || Single.IsNaN(forceVector.Y))  // edge case where centroids of body and blast coincide
+          if (forceVector == Vector2.Zero || Single.IsNaN(forceVector.X) || Single.IsNaN(forceVector.Y))  // edge case where centroids of body and blast coincide
             forceVector = Vector2.One;
           forceVector.Normalize();  // make into a unit vector
           forceVector = Vector2.Multiply(forceVector, fullForce);  // add muscle

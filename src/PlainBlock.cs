@@ -67,6 +67,7 @@ namespace GP
         {
             base._supportsDrawing = true;
             base._isFailureBlock = false;
+            _tagName = tagName;
 
             _isMessage = isMessage;
             _message = message;

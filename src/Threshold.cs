@@ -63,7 +63,7 @@ namespace GP
         private float _timerFailure;
         /// <summary>
         /// Seconds the success condition must hold before the level passes. It is restored to 0.8
-        /// after each pass event.
+        /// after each pass event and whenever a relevant body leaves the zone.
         /// </summary>
         private float _timerSuccess = 0.8f;
         private bool _successNeedsStillnessCheck;
@@ -248,6 +248,9 @@ namespace GP
             }
             else
             {
+                // The bodies must stay for the whole success time without leaving.
+                _timerSuccess = 0.8f;
+
                 // Running out of weapons fails the level only after the bodies have been outside
                 // the zone for the whole failure time, and still as well if stillness is required.
                 if (((GameplayScreen)_gameScreen).NoWeaponsLeft == true)

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using Body = FarseerGames.FarseerPhysics.Dynamics.Body;
 using GP.Audio;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -114,6 +115,9 @@ namespace GP.Tests
                 G.Repo.LevelLastPlayed = 1;
                 GameScreen menu = GameFixture.New("LevelsMenuScreen");
                 G.Show(null, GameFixture.New("BackgroundScreen"), GameFixture.New("MainMenuScreen"), menu);
+                // the trial notice falls as a block with its own tag
+                G.Game.RunOneFrame();
+                Assert.Contains(menu.PhysicsSimulator.BodyList, b => b.Tag == "trialMode");
                 GameFixture.Press(menu, "Down Down Enter");         // rows of five: site 11, locked
                 Assert.Equal(new[] { "BackgroundScreen", "MainMenuScreen", "LevelsMenuScreen" }, G.Names());
                 GameFixture.Press(menu, "Up Up Enter");             // site 1
@@ -198,6 +202,55 @@ namespace GP.Tests
                 GameFixture.Press(G.Top, key);
                 Assert.True(G.RunUntil(() => G.Top is GameplayScreen next && next != game, 5));
                 Assert.Equal(G.Repo.LevelList[siteLoaded - 1], ((GameplayScreen)G.Top).CurrentLevelTitle);
+            });
+        }
+
+        /// <summary>Site 1 shown, with its one gerbil's body.</summary>
+        (GameplayScreen Game, Body Gerbil) ShowSite1()
+        {
+            G.Repo.DeleteAndRecreateSaveFile();
+            GameplayScreen game = new GameplayScreen(1);
+            G.Show(PlayerIndex.One, game);
+            G.Game.RunOneFrame();
+            return (game, game.PhysicsSimulator.BodyList.Single(b => b.IsGameplayRelevant));
+        }
+
+        [Fact]
+        public void TheGerbilMustStayBelowTheLineForTheWholeSuccessTimeToPass()
+        {
+            G.Do(() =>
+            {
+                (GameplayScreen game, Body gerbil) = ShowSite1();
+                Actor threshold = (Actor)typeof(GameplayScreen).GetField("_threshold", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+                void Hold(float y, int frames)
+                {
+                    gerbil.Position = new Vector2(300, y);
+                    for (int i = 0; i < frames; i++)
+                        threshold.Update(1 / 60f);
+                }
+                // below the line at 450 for half of the 0.8 s, above it for a frame, below for half again
+                Hold(550, 30);
+                Hold(350, 1);
+                Hold(550, 30);
+                Assert.Equal(LevelStatus.Playing, game.LevelStatus);
+                Hold(550, 30);
+                Assert.Equal(LevelStatus.Passed, game.LevelStatus);
+            });
+        }
+
+        [Fact]
+        public void ABombOnTheGerbilsCentrePushesItAway()
+        {
+            G.Do(() =>
+            {
+                (GameplayScreen game, Body gerbil) = ShowSite1();
+                Vector2 centre = gerbil.Position;
+                Bomb bomb = new Bomb("Bomb", centre, 0f, 100f, game.PhysicsSimulator, game, G.Screens);
+                bomb.Load(G.Screens.bombTexture);
+                bomb.Update(1 / 60f);
+                game.PhysicsSimulator.Update(1 / 60f);
+                Assert.False(float.IsNaN(gerbil.Position.X) || float.IsNaN(gerbil.Position.Y));
+                Assert.NotEqual(centre, gerbil.Position);
             });
         }
 
