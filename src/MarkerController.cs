@@ -68,9 +68,8 @@ namespace GP
             }
             if (_tp.Y <= _rectTrigger.Top && _tp.X >= _rectTrigger.Left && _tp.X <= _rectTrigger.Right)
             {
-                // Using the raw tracked X assumes the trigger and display rectangles share an X
-                // range; the class comment asks for rectangles of equal proportions.
-                _markerPosition.X = _tp.X;
+                // The tracked X is scaled from the trigger's X range into the display's.
+                _markerPosition.X = _rectDisplay.Left + (_tp.X - _rectTrigger.Left) * _rectDisplay.Width / _rectTrigger.Width;
                 _markerPosition.Y = _rectDisplay.Top;
                 _markerRotation = MathHelper.ToRadians(0);
                 return;
@@ -88,14 +87,14 @@ namespace GP
             if (_tp.Y >= _rectTrigger.Top && _tp.Y <= _rectTrigger.Bottom && _tp.X <= _rectTrigger.Left)
             {
                 _markerPosition.X = _rectDisplay.Left;
-                _markerPosition.Y = _tp.Y;
+                _markerPosition.Y = _rectDisplay.Top + (_tp.Y - _rectTrigger.Top) * _rectDisplay.Height / _rectTrigger.Height;
                 _markerRotation = MathHelper.ToRadians(-90);
                 return;
             }
             if (_tp.Y >= _rectTrigger.Top && _tp.Y <= _rectTrigger.Bottom && _tp.X >= _rectTrigger.Right)
             {
                 _markerPosition.X = _rectDisplay.Right;
-                _markerPosition.Y = _tp.Y;
+                _markerPosition.Y = _rectDisplay.Top + (_tp.Y - _rectTrigger.Top) * _rectDisplay.Height / _rectTrigger.Height;
                 _markerRotation = MathHelper.ToRadians(90);
                 return;
             }

@@ -151,11 +151,11 @@ namespace GP
             {
                 _direction = targetWayPoint - _position;
                 _direction.Normalize();
-                Vector2 velocity = _direction * _speed * elapsedTime;
+                Vector2 velocity = _direction * Math.Min(_speed * elapsedTime, Vector2.Distance(_position, targetWayPoint));
                 _position += velocity;
             }
-            // A point counts as reached within 3 units. At speed 120 and 1/60 s per frame a step
-            // is 2 units, so it stops close to the point.
+            // A point counts as reached within 3 units. A step never goes past the point, so a fast
+            // mover stops on it.
             if (Vector2.Distance(_position, targetWayPoint) <= _closeEnoughToWayPoint)
             {
                 if (_currentTargetWaypoint + 1 == _waypointsActive.Count)

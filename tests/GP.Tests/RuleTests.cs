@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -103,7 +104,7 @@ namespace GP.Tests
                     Assert.Equal(3, G.Repo.LevelLastPlayed);
                     Assert.True(G.Screens.UseMouse);
 
-                    // an unreadable file is replaced by a new one
+                    // a file that is not a save is replaced by a new one
                     File.WriteAllText(G.SaveFile, "not a save");
                     G.Repo.PromptForSaveDevice();
                     Assert.Equal(LevelCompletionStatus.Unlocked, G.Repo.GetLevelStatus(3));
@@ -133,6 +134,32 @@ namespace GP.Tests
         public void SecondsShowAsHoursMinutesSecondsAndTenths(float seconds, FloatToTimeStringSeparatorType separator, string shown)
         {
             Assert.Equal(shown, seconds.ToTimeStringHHMMSSs(separator));
+        }
+    }
+
+    public class TrackingRuleTests
+    {
+        [Fact]
+        public void AFastMoverStopsOnEachWaypointAndGoesOn()
+        {
+            // 8 units a frame, which would swing 4 units either side of (100, 0) past its 3-unit reach
+            WaypointController mover = new WaypointController(Vector2.Zero, 0,
+                new List<Vector2> { new Vector2(100, 0), new Vector2(100, 100) }, 480, WaypointEndBehaviour.OnceOnly, 0);
+            for (int i = 0; i < 60; i++)
+                mover.Update(1 / 60f);
+            Assert.True(Vector2.Distance(new Vector2(100, 100), mover.Position) < 0.01f);
+        }
+
+        [Theory]
+        [InlineData(50, -10, 35, 10)]   // above the trigger: on the panel's top, X scaled
+        [InlineData(-10, 50, 10, 35)]   // beside it: on the panel's side, Y scaled
+        [InlineData(110, 50, 60, 35)]
+        public void AMarkerSitsOnThePanelWhereItsTargetIsAroundTheTrigger(float x, float y, float markerX, float markerY)
+        {
+            MarkerController marker = new MarkerController(new Rectangle(0, 0, 100, 100), new Rectangle(10, 10, 50, 50));
+            marker.UpdateTrackingPosition(new Vector2(x, y));
+            Assert.True(marker.MarkerIsVisible);
+            Assert.Equal(new Vector2(markerX, markerY), marker.MarkerPosition);
         }
     }
 }
