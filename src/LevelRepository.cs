@@ -299,12 +299,14 @@ namespace GP
             bool fileExists = false;
             try
             {
-                // FileExists may throw when the device is in a bad state; that case is handled as
-                // a missing file, so a new default save gets written.
                 fileExists = _sharedSaveDevice.FileExists(_highScoresFilename);
             }
             catch
             {
+                // FileExists may throw when the device is in a bad state; the defaults are used
+                // without writing over a save file that may be there.
+                CreateDefaultSaveFile(false);
+                return;
             }
 
             if (!fileExists)
@@ -676,10 +678,10 @@ namespace GP
 
 
         /// <summary>
-        /// Replaces all progress with defaults and writes it out. Options are taken from the live
-        /// audio and screen managers, so the current settings survive the reset.
+        /// Replaces all progress with defaults and writes it out, unless save is false. Options are
+        /// taken from the live audio and screen managers, so the current settings survive the reset.
         /// </summary>
-        void CreateDefaultSaveFile()
+        void CreateDefaultSaveFile(bool save = true)
         {
             _highScoreData = new HighScoreData(_levelList.Count);
 
@@ -711,7 +713,8 @@ namespace GP
             _highScoreData.Count = _levelList.Count;    
 
             //save it
-            SaveHighScores();
+            if (save)
+                SaveHighScores();
         }
 
         private void UnlockLevel(int levelZeroBased, string unlockedBy)
@@ -766,8 +769,8 @@ namespace GP
             try
             {
                 // Load replaces _highScoreData through the reader callback. Options are copied
-                // back only after a load that worked. A failure on a bad or unreadable file
-                // rebuilds the defaults.
+                // back only after a load that worked. A file that cannot be read is left as it
+                // is and the defaults are used; a bad file is replaced by the defaults.
                 _sharedSaveDevice.Load(_highScoresFilename, new LoadAction(AMethodThatNeedsAStreamReader));
 
                 //reset switches back again
@@ -775,6 +778,11 @@ namespace GP
                 _audioManager.EffectsVolume = _highScoreData.EffectsVolume;
                 _screenManager.UseMouse = _highScoreData.UseMouse;
                 _levelLastPlayed = _highScoreData.LevelLastPlayed;
+            }
+            catch (IOException)
+            {
+                Logging.WriteLine("==> Error reading in LevelRepository.LoadHighScores, using the defaults", new object[0]);
+                CreateDefaultSaveFile(false);
             }
             catch
             {
