@@ -2593,7 +2593,7 @@ namespace GP
                 gd.Clear(Color.White);
 
                 // Draw scene onto rendertarget
-                sb.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+                sb.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
                 // The horizon is the water line as a fraction of screen height. For example, Y 360
                 // on a 720-high screen gives 0.5.
                 float horizon = waterTransform.Y / Game1.ScreenY;

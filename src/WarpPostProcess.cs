@@ -40,6 +40,11 @@ namespace GP
         ContentManager _contentManager;
         Effect _warpEffect;
         RenderTarget2D _displacementBufferRenderTarget;
+        /// <summary>
+        /// Swapped with _displacementBufferRenderTarget for each bubble, so a pass reads one
+        /// target while it renders into the other.
+        /// </summary>
+        RenderTarget2D _displacementBufferRenderTargetSpare;
         Texture2D _warpDisplacementTexture;
         LinkedList<WarpInstance> _warpBubbles;
         Texture2D _textureSourceToWarp;
@@ -70,6 +75,8 @@ namespace GP
 
             // One mip level in a two-channel float format to hold displacement.
             _displacementBufferRenderTarget = CreateRenderTarget(_graphicsDevice,
+                1, SurfaceFormat.Vector2);
+            _displacementBufferRenderTargetSpare = CreateRenderTarget(_graphicsDevice,
                 1, SurfaceFormat.Vector2);
 
             // CreateRenderTarget falls back to the display format when Vector2 is unsupported, and
@@ -126,6 +133,9 @@ namespace GP
         public void UnloadContent()
         {
             _contentManager.Unload();
+            _spriteBatch.Dispose();
+            _displacementBufferRenderTarget.Dispose();
+            _displacementBufferRenderTargetSpare.Dispose();
         }
         public void Update(GameTime gameTime, Matrix cameraMatrix)
         {
@@ -204,7 +214,7 @@ namespace GP
             EffectPass pass1 = _warpEffect.CurrentTechnique.Passes[0];
             
             _warpEffect.Begin();
-            _spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            _spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
             
             pass1.Begin();
             _spriteBatch.Draw(_textureSourceToWarp, _fullScreenRectangle, Color.White);
@@ -224,12 +234,15 @@ namespace GP
 
             foreach (WarpInstance bubble in _warpBubbles)
             {
-                // Each bubble pass reads the previous map and renders into the target, so the
-                // bubbles accumulate. The target is unset before GetTexture so the result can be
-                // read.
+                // Each bubble pass reads the previous map and renders into the other target, so
+                // the bubbles accumulate. The target is unset before GetTexture so the result can
+                // be read.
+                RenderTarget2D previous = _displacementBufferRenderTarget;
+                _displacementBufferRenderTarget = _displacementBufferRenderTargetSpare;
+                _displacementBufferRenderTargetSpare = previous;
                 _graphicsDevice.SetRenderTarget(0, _displacementBufferRenderTarget);
 
-                _spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+                _spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
                 _warpEffect.CurrentTechnique = _warpEffect.Techniques["WarpBuffer"];
                 _warpEffect.Parameters["growth"].SetValue(bubble.WidthGrowth);
                 _warpEffect.Parameters["mag"].SetValue(bubble.Strength);
