@@ -305,7 +305,7 @@ namespace GP
                     break;
                 case FloraType.HeavenPenguin:
 
-                    base.OnWaypointController_PathPaused(sender, e);
+                    base.OnWaypointController_PathUnpaused(sender, e);
                     _expressionState = GP.ExpressionState.FloraHeavenPenguinMoving;
 
                     break;

@@ -386,8 +386,8 @@ namespace GP
                 {
                     // Letters are spread evenly over the curve from 0 to 1; for a five-letter
                     // message the inputs are 0, 0.25, 0.5, 0.75 and 1. A one-letter message
-                    // divides zero by zero here, giving NaN.
-                    float percent = (float)i / (numberOfLetters - 1);
+                    // takes 0.
+                    float percent = numberOfLetters > 1 ? (float)i / (numberOfLetters - 1) : 0f;
                     // Tops are negative, so letters start above the screen and fall; the curve
                     // value is scaled by 70 and lifted by a further 200.
                     currentTop = -fromBottom - curve.Evaluate(percent) * 70f;

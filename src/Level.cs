@@ -38,8 +38,15 @@ namespace GP
       settings.DtdProcessing = DtdProcessing.Prohibit;
       settings.XmlResolver = null;
       XmlSerializer serializer = new XmlSerializer(typeof(Level));
-      Level level = (Level)serializer.Deserialize(XmlReader.Create(inFile, settings));
-      inFile.Close();
+      Level level;
+      try
+      {
+        level = (Level)serializer.Deserialize(XmlReader.Create(inFile, settings));
+      }
+      finally
+      {
+        inFile.Close();
+      }
       // Comment layers are removed before the item loop, so their items are never associated or
       // loaded.
       level.Layers.RemoveAll(BeginsWithComment);  // get rid of comment layers

@@ -210,7 +210,7 @@ namespace GP
                 sb.DrawString(levelsMenuScreen.ScreenManager.SpriteFonts.MenuSpriteFont, _textLongWordWrapped[0], pos, titleColor, 0, Vector2.Zero, _panelTextScale, SpriteEffects.None, 1);
                 // Only the first two wrapped title lines are drawn; any further lines are not
                 // shown. The second line sits 0.83 of a spacer (33.2 px) lower.
-                if (_textLongWordWrapped.Count == 2)
+                if (_textLongWordWrapped.Count >= 2)
                 {
                     sb.DrawString(levelsMenuScreen.ScreenManager.SpriteFonts.MenuSpriteFont, _textLongWordWrapped[1], new Vector2(pos.X, pos.Y + lineSpacer * 0.83f), titleColor, 0, Vector2.Zero, _panelTextScale, SpriteEffects.None, 1);
                 }

@@ -817,12 +817,13 @@ namespace GP
         public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer)
         {
             // ControllingPlayer and ScreenManager are set before Initialize so the screen can use
-            // both there. Before the manager is initialised, content loads later in LoadContent
-            // instead. The screen goes on top of the stack, and the same instance added twice
-            // appears twice.
+            // both there. Before the manager is initialised, the screen is initialised later in
+            // the manager's Initialize and its content loads in LoadContent instead. The screen
+            // goes on top of the stack, and the same instance added twice appears twice.
             screen.ControllingPlayer = controllingPlayer;
             screen.ScreenManager = this;
-            screen.Initialize();
+            if (this.isInitialized)
+                screen.Initialize();
             screen.IsExiting = false;
 
             // Add to queue after ensuring we have initialised the content.
