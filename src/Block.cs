@@ -234,13 +234,13 @@ namespace GP
 			_body.IsFailure = _isFailureBlock;
 			_body.IsIgnoredByThreshold = isIgnoredByThreshold;
 
-			// With the AABB collider every style gets a rectangle geometry, so circles and
+			// With the DistanceGrid collider every style gets a rectangle geometry, so circles and
 			// pyramids collide as their width by height box.
-			if (PhysicsSimulator.NarrowPhaseCollider == NarrowPhaseCollider.AABB)
+			if (PhysicsSimulator.NarrowPhaseCollider == NarrowPhaseCollider.DistanceGrid)
 			{
 				_geom = GeomFactory.Instance.CreateRectangleGeom(_physicsSimulator, _body, blockWidth, blockHeight); // fast aligned bounding box collisions
 			}
-			else if (PhysicsSimulator.NarrowPhaseCollider == NarrowPhaseCollider.GJKSimplexCache)
+			else if (PhysicsSimulator.NarrowPhaseCollider == NarrowPhaseCollider.SAT)
 			{
 				switch (blockStyle)
 				{

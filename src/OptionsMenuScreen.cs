@@ -27,13 +27,12 @@ namespace GP
         #region Properties
 
         /// <summary>
-        /// The narrow phase collider of every physics simulator in menus and gameplay. Block,
-        /// Pickup, Flora and Ground each accept one name of the polygon family, which gives circles
-        /// and pyramids their own shapes.
+        /// The narrow phase collider of every physics simulator in menus and gameplay. SAT gives
+        /// circles and pyramids their own shapes in Block.
         /// </summary>
         public static NarrowPhaseCollider FarseerNarrowPhaseCollider
         {
-            get { return NarrowPhaseCollider.GJKSimplexCache; }
+            get { return NarrowPhaseCollider.SAT; }
         }
 
         #endregion

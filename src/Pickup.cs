@@ -51,13 +51,13 @@ namespace GP
             //We need to use a small _RectangleSize method, otherwise it has significantly wider base than the
             //polygon method being used with the texture. This creates an effect where the bat bounces a long way
             //out, away from the block.
-            if (PhysicsSimulator.NarrowPhaseCollider == NarrowPhaseCollider.Farseer)
+            if (PhysicsSimulator.NarrowPhaseCollider == NarrowPhaseCollider.DistanceGrid)
             {
                 // The geom matches the body size, so the touch area is the 38 by 45 box rather
                 // than the texture outline.
                 _geom = GeomFactory.Instance.CreateRectangleGeom(_physicsSimulator, _body, bodyWidth, bodyHeight);
             }
-            else if (PhysicsSimulator.NarrowPhaseCollider == NarrowPhaseCollider.Codefoo)
+            else if (PhysicsSimulator.NarrowPhaseCollider == NarrowPhaseCollider.SAT)
             {
                 _geom = GeomFactory.Instance.CreatePolygonGeom(_physicsSimulator, _body,
                     FarseerGames.FarseerPhysics.Collisions.Vertices.CreateSimpleRectangle(bodyWidth, bodyHeight),

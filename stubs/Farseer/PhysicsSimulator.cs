@@ -14,18 +14,13 @@ using Microsoft.Xna.Framework;
 namespace FarseerGames.FarseerPhysics
 {
     /// <summary>
-    /// Which geom shapes the game builds. The values alias by family, so one setting suits every
-    /// actor: AABB, DistanceGrid and Farseer ask for rectangle geoms; GJKSimplexCache, SAT and
-    /// Codefoo for polygon, pyramid and circle geoms.
+    /// Which geom shapes the game builds: DistanceGrid asks for rectangle geoms, SAT for polygon,
+    /// pyramid and circle geoms.
     /// </summary>
     public enum NarrowPhaseCollider
     {
-        AABB = 0,
-        DistanceGrid = 0,
-        Farseer = 0,
-        GJKSimplexCache = 1,
-        SAT = 1,
-        Codefoo = 1
+        DistanceGrid,
+        SAT
     }
 
     [Flags]
