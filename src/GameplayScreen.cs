@@ -79,7 +79,7 @@ namespace GP
         /// <summary>
         /// Matches _fadeInTotalTime.
         /// </summary>
-        private float _fadeInTimer = 2;
+        private float _fadeInTimer = _fadeInTotalTime;
         private string _bombsLeftString;
         private float _bombFlashTimer;
         private int _disintsLeft_Backer;
@@ -1106,11 +1106,10 @@ namespace GP
         private FloraType GetFloraType(string textureFilename)
         {
             // Determine the flora type based on loaded texture
-            string filename = textureFilename;
 
             // An unrecognised texture falls back to Watermelon, so any new prop art must be added
             // here to get its own type.
-            switch (filename)
+            switch (textureFilename)
             {
                 case "GrassProps-B.png":
                     return FloraType.Watermelon;
@@ -1318,11 +1317,11 @@ namespace GP
                 {
                     sourceBody = _actors.GetActorBodyWithBodyTag(sourceBlock.Name);
 
-                    Actor b1 = _actors.GetActorWithBodyTag(sourceBlock.Name);
-                    if (b1 != null)
+                    Actor sourceActor = _actors.GetActorWithBodyTag(sourceBlock.Name);
+                    if (sourceActor != null)
                     {
                         // Both welded actors are flagged so actor code can treat them as welded.
-                        b1.IsWelded = true;
+                        sourceActor.IsWelded = true;
                     }
                 }
 
@@ -1331,10 +1330,10 @@ namespace GP
                 {
                     destinationBody = _actors.GetActorBodyWithBodyTag(destinationBlock.Name);
 
-                    Actor b2 = _actors.GetActorWithBodyTag(destinationBlock.Name);
-                    if (b2 != null)
+                    Actor destinationActor = _actors.GetActorWithBodyTag(destinationBlock.Name);
+                    if (destinationActor != null)
                     {
-                        b2.IsWelded = true;
+                        destinationActor.IsWelded = true;
                     }
                 }
 
@@ -1506,19 +1505,19 @@ namespace GP
                 bool wrapAtEnd = true;
                 pathItem.GetCustomProperty("WrapAtEnd", ref wrapAtEnd);
 
-                Actor pathFlora = null;
+                Actor pathGround = null;
                 bool isReverse = false;
                 // The block under the path start moves forward along the points. If only the end
                 // touches a block, the point list is reversed so that block starts from its own
                 // end.
                 if (sourceBlock != null)
                 {
-                    pathFlora = _actors.GetActorWithBodyTag(sourceBlock.Name);
+                    pathGround = _actors.GetActorWithBodyTag(sourceBlock.Name);
                     isReverse = false;
                 }
                 else if (destinationBlock != null)
                 {
-                    pathFlora = _actors.GetActorWithBodyTag(destinationBlock.Name);
+                    pathGround = _actors.GetActorWithBodyTag(destinationBlock.Name);
                     isReverse = true;
                 }
                 else
@@ -1529,9 +1528,9 @@ namespace GP
                 }
 
                 // Prepare waypoints
-                if (pathFlora != null && pathFlora is Ground)
+                if (pathGround != null && pathGround is Ground)
                 {
-                    Ground f = pathFlora as Ground;
+                    Ground ground = pathGround as Ground;
 
                     List<Vector2> waypoints = new List<Vector2>(4);
                     foreach (Vector2 point in pathItem.WorldPoints)
@@ -1551,7 +1550,7 @@ namespace GP
                     }
 
                     // Set WaypointController for Ground
-                    f.WaypointController = new WaypointController(f.Position, initialDelay, waypoints, speed, endBehaviour, endDelay);
+                    ground.WaypointController = new WaypointController(ground.Position, initialDelay, waypoints, speed, endBehaviour, endDelay);
                 }
             }
         }
@@ -1950,7 +1949,7 @@ namespace GP
                 {
                     foreach (Actor actor in _actors)
                     {
-                        UpdatePlayloadBlocksDancing(actor, elapsedTime);
+                        UpdatePayloadBlocksDancing(actor, elapsedTime);
                     }
                     _timerBetweenBlocksDancing = 1.7f;
                 }
@@ -2015,14 +2014,14 @@ namespace GP
             // Water
             _waterDelta += elapsedTime * 6f;
             _waterTheta += elapsedTime * 7.5f;
-            float theshold = (float)(2 * Math.PI);
-            if (_waterDelta > theshold)
+            float twoPi = (float)(2 * Math.PI);
+            if (_waterDelta > twoPi)
             {
-                _waterDelta -= theshold;
+                _waterDelta -= twoPi;
             }
-            if (_waterTheta > theshold)
+            if (_waterTheta > twoPi)
             {
-                _waterTheta -= theshold;
+                _waterTheta -= twoPi;
             }
 
             // Level passed or failed
@@ -2268,7 +2267,7 @@ namespace GP
             LoadingScreen.Load(this.ScreenManager, false, null, new BackgroundScreen(), new MainMenuScreen(), new LevelsMenuScreen());
         }
 
-        private void UpdatePlayloadBlocksDancing(Actor actor, float elapsedTime)
+        private void UpdatePayloadBlocksDancing(Actor actor, float elapsedTime)
         {
             if (actor is Block)
             {
@@ -2371,9 +2370,9 @@ namespace GP
 
                 // Stereo pan maps screen X to -1..1. For example, with a 1280-wide screen, X 320
                 // gives 320/640 - 1 = -0.5.
-                float X = position.X / (Game1.ScreenX / 2) - 1f;
-                X = MathHelper.Clamp(X, -1f, 1f);
-                _screenManager.AudioManager.PlaySound(SoundItemID.Explosion, 1, 0, X);
+                float pan = position.X / (Game1.ScreenX / 2) - 1f;
+                pan = MathHelper.Clamp(pan, -1f, 1f);
+                _screenManager.AudioManager.PlaySound(SoundItemID.Explosion, 1, 0, pan);
             }
         }
 
@@ -2553,8 +2552,8 @@ namespace GP
                 _bombFlashTimer -= elapsedTime;
                 // Bloom brightness eases from 1.22 down to 0.98 over the 0.55 s flash started by
                 // OnBomb_Timeout.
-                float X = MathHelper.Lerp(0.98f, 1.22f, _bombFlashTimer / 0.55f);
-                _bloomComponent.DrawBright(gameTime, X);
+                float brightness = MathHelper.Lerp(0.98f, 1.22f, _bombFlashTimer / 0.55f);
+                _bloomComponent.DrawBright(gameTime, brightness);
             }
             else
             {
@@ -2778,7 +2777,6 @@ namespace GP
         private void DrawMessageButton(Buttons button, float xPos, float yPos, float scale)
         {
             SpriteBatch sb = this.ScreenManager.SpriteBatch;
-            SpriteFont sf = this.ScreenManager.SpriteFonts.MenuSpriteFont;
             SpriteFonts sfs = this.ScreenManager.SpriteFonts;
             sb.DrawString(sfs.ButtonsSpriteFont, sfs.GetStringForButton(button), new Vector2(xPos, yPos), Color.White, 0, Vector2.Zero, scale, SpriteEffects.None, 0);
         }
@@ -2787,15 +2785,13 @@ namespace GP
         {
             SpriteBatch sb = this.ScreenManager.SpriteBatch;
             SpriteFont sf = this.ScreenManager.SpriteFonts.MenuSpriteFont;
-            SpriteFonts sfs = this.ScreenManager.SpriteFonts;
             sb.DrawString(sf, message, new Vector2(xPos, yPos), Color.Wheat, 0, Vector2.Zero, scale, SpriteEffects.None, 0);
         }
 
         private void DrawHUD(float elapsedTime, SpriteBatch spriteBatch)
         {
-            SpriteBatch sb = spriteBatch;
             SpriteFonts sf = this.ScreenManager.SpriteFonts;
-            SpriteFont sf1 = this.ScreenManager.SpriteFonts.MenuSpriteFont;
+            SpriteFont menuSpriteFont = this.ScreenManager.SpriteFonts.MenuSpriteFont;
 
             // Draw hud actors
             foreach (var actor in _actors)
@@ -2809,7 +2805,7 @@ namespace GP
             if (PhysicsSimulator.EnableDiagnostics == false)
             {
                 // Draw HUD weapon
-                this.DrawHUDWeapons(elapsedTime, sb, sf, sf1);
+                this.DrawHUDWeapons(elapsedTime, spriteBatch, sf, menuSpriteFont);
 
                 // Draw level info
                 if (_crossfadeTimer > 0)
@@ -2824,7 +2820,7 @@ namespace GP
                         scale = 0.9f;
                     }
                     Vector2 location = new Vector2(633, 110);
-                    Vector2 size = sf1.MeasureString(_currentLevelTitle) / 2;
+                    Vector2 size = menuSpriteFont.MeasureString(_currentLevelTitle) / 2;
                     Color color = Color.Wheat;
                     color.A = (byte)(fadeFactor * 255);
 
@@ -2834,11 +2830,11 @@ namespace GP
                         color.A = this.TransitionAlpha;
                     }
                     location.Y = location.Y - (easeFactor * 100);
-                    sb.DrawString(sf1, _currentLevelTitle, location, color, 0, size, scale, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(menuSpriteFont, _currentLevelTitle, location, color, 0, size, scale, SpriteEffects.None, 0);
                 }
 
                 // Draw clock no matter if sim is active/or static
-                _playTimer.Draw(elapsedTime, spriteBatch, sf1, this.TransitionAlpha);
+                _playTimer.Draw(elapsedTime, spriteBatch, menuSpriteFont, this.TransitionAlpha);
             }
             else
             {
@@ -2848,7 +2844,7 @@ namespace GP
             }
 
             // Draw cursor
-            _cursor.Draw(elapsedTime, sb, this.ScreenManager.SpriteFonts.DetailsFont, this.TransitionAlpha);
+            _cursor.Draw(elapsedTime, spriteBatch, this.ScreenManager.SpriteFonts.DetailsFont, this.TransitionAlpha);
         }
 
         private void DrawDebugRectangle(Rectangle rectangle, SpriteBatch spriteBatch, LineBrush lineBrush)
@@ -3041,7 +3037,7 @@ namespace GP
             }
 
             // Disint!
-            Actor newActor;
+            Actor disintActor;
             if (_disintsEnabled)
             {
                 if (input.IsNewButtonPress(Buttons.Y, playerIndex, out playerIndex) || input.IsNewKeyPress(Keys.Y, playerIndex, out playerIndex))
@@ -3053,11 +3049,11 @@ namespace GP
                         if (_disintsLeft > 0)
                         {
                             // Disint
-                            newActor = _actors.GetActorWithBodyTag(_pickedGeomSpring.Body.Tag);
+                            disintActor = _actors.GetActorWithBodyTag(_pickedGeomSpring.Body.Tag);
                             // Only actors that allow it can be disintegrated. The body and
                             // geometry leave the simulator at once, and the actor is culled later
                             // through IsActive.
-                            if (newActor != null && newActor.IsDisintegratable)
+                            if (disintActor != null && disintActor.IsDisintegratable)
                             {
                                 // Fire!
                                 ActivatePhysicsAndTimerAndResetComboCounter();
@@ -3066,8 +3062,8 @@ namespace GP
                                 // Make local changes
                                 this.PhysicsSimulator.Remove(_pickedGeomSpring.Body);
                                 this.PhysicsSimulator.Remove(_pickedGeomSpring);
-                                newActor.IsActive = false;
-                                _screenManager.AudioManager.PlaySound(SoundItemID.Disintegrate, 1f, 0, newActor.PositionPanForAudio);
+                                disintActor.IsActive = false;
+                                _screenManager.AudioManager.PlaySound(SoundItemID.Disintegrate, 1f, 0, disintActor.PositionPanForAudio);
                                 _disintsLeft -= 1;
 
                                 // Warp and particles
@@ -3075,7 +3071,7 @@ namespace GP
                                 {
                                     _screenManager.WarpPostProcess.AddWarpBubble(_cursor.PositionWorld);
                                 }
-                                _screenManager.EffectsManager.CreateParticleEffect(ParticleEffectType.Disintegrator_03, newActor.Position);
+                                _screenManager.EffectsManager.CreateParticleEffect(ParticleEffectType.Disintegrator_03, disintActor.Position);
                             }
                             else
                             {
