@@ -492,16 +492,16 @@ namespace GP
       }
       // Separation is negative while overlapping, so negating it gives a positive penetration
       // depth. Only the first contact point is used.
-      float _penetrationAmount = contactList[0].Separation * -1.0f;
-      Vector2 _point = contactList[0].Position;
+      float penetrationAmount = contactList[0].Separation * -1.0f;
+      Vector2 contactPoint = contactList[0].Position;
       Vector2 v;
-      self.Body.GetVelocityAtWorldPoint(ref _point, out v);
+      self.Body.GetVelocityAtWorldPoint(ref contactPoint, out v);
       float speedOnImpact = v.Length();
 
       // make a collision noise
 
       // if sufficient speed and enough penetration
-      if (speedOnImpact > 5 && _penetrationAmount > _physicsSimulator.AllowedPenetration 
+      if (speedOnImpact > 5 && penetrationAmount > _physicsSimulator.AllowedPenetration 
         && !_isSilent && _physicsAudioReadyToPlay)
       {
         // Speeds in (5, 40] are weak, (40, 100] are medium, and above 100 are strong.
@@ -529,7 +529,7 @@ namespace GP
             self.Position.X.ToString("0"),
             self.Position.Y.ToString("0"),
             speedOnImpact.ToString("0.00"),
-            _penetrationAmount.ToString("0.00"),
+            penetrationAmount.ToString("0.00"),
             soundId,
             other.Tag);
         }
@@ -544,7 +544,7 @@ namespace GP
           else
             particleId = ParticleEffectType.SmokePuff_03;
           _screenManager.EffectsManager.CreateParticleEffect(particleId,
-            _point);
+            contactPoint);
         }
       }
       return true;

@@ -300,9 +300,9 @@ namespace GP
 			
 			base.Load(texture, useThisNonCenterOrigin);
 
-			Color silver = Color.Blue;
-			silver.A = 128;
-			_lineBrush = new LineBrush(4, silver);
+			Color lineColor = Color.Blue;
+			lineColor.A = 128;
+			_lineBrush = new LineBrush(4, lineColor);
 			_lineBrush.Load(Game1.GraphicsDevice);
 
 			// Note that this is my Quick Actor Animator controller, hence two different controllers for now,
@@ -325,11 +325,10 @@ namespace GP
 					_scale = Vector2.One;
 
 					Vector2 letterSize = _screenManager.SpriteFonts.MenuSpriteFontLargeWhite.MeasureString(_letter.ToString());
-					Vector2 letterSizeMax = letterSize;
 					// X and Y are scaled independently, so the glyph is stretched to fill the
 					// whole block rather than keeping its aspect ratio.
-					float letterScaleX = _blockWidth / letterSizeMax.X;
-					float letterScaleY = _blockHeight / letterSizeMax.Y;
+					float letterScaleX = _blockWidth / letterSize.X;
+					float letterScaleY = _blockHeight / letterSize.Y;
 					_letterScale = new Vector2(letterScaleX, letterScaleY);
 					_letterOrigin = new Vector2(letterSize.X / 2.0f, letterSize.Y / 2.0f);
 
@@ -564,7 +563,7 @@ namespace GP
 			float scaleX = _blockWidthSingle / _rectangle.Value.Width;
 			float scaleY = _blockHeightSingle / _rectangle.Value.Height;
 			_scale = new Vector2(scaleX, scaleY);
-			_origin = new Vector2((float)_rectangle.Value.Width / 2.0f, (float)_rectangle.Value.Height / 2.0f);
+			_origin = new Vector2(_rectangle.Value.Width / 2.0f, _rectangle.Value.Height / 2.0f);
 
 			if (hasBackground)
 			{
@@ -584,7 +583,7 @@ namespace GP
 
 		private string GetImageConfigStringPlank(BlockStyle blockStyle, float width, float height)
 		{
-			int screenRatios = 0;
+			int aspectRatio = 0;
 
 			switch (blockStyle)
 			{
@@ -592,14 +591,14 @@ namespace GP
 					// Integer truncation of the aspect ratio. A 10 by 100 block gives 10 and
 					// "BarShortV". A square gives 1, which falls through to the horizontal branch
 					// and "BarWide".
-					screenRatios = (int)(height / width);
-					if (screenRatios > 1)
+					aspectRatio = (int)(height / width);
+					if (aspectRatio > 1)
 					{
-						if (screenRatios >= 16)
+						if (aspectRatio >= 16)
 						{
 							return "BarLongV";
 						}
-						else if (screenRatios >= 8)
+						else if (aspectRatio >= 8)
 						{
 							return "BarShortV";
 						}
@@ -610,12 +609,12 @@ namespace GP
 					}
 					else
 					{
-						screenRatios = (int)(width / height);
-						if (screenRatios >= 16)
+						aspectRatio = (int)(width / height);
+						if (aspectRatio >= 16)
 						{
 							return "BarLong";
 						}
-						else if (screenRatios >= 8)
+						else if (aspectRatio >= 8)
 						{
 							return "BarShort";
 						}
@@ -641,39 +640,39 @@ namespace GP
 				return "1x1";
 			}
 
-			int screenRatios = 0;
+			int aspectRatio = 0;
 			string bitmapConfigString;
 			
 			switch (blockStyle)
 			{
 				case BlockStyle.Rectangle:
-					screenRatios = (int)(height / width);
-					if (screenRatios > 1)
+					aspectRatio = (int)(height / width);
+					if (aspectRatio > 1)
 					{
-						if (screenRatios > 3)
+						if (aspectRatio > 3)
 						{
 							// Tiles are capped at 3, so any block more than three times as long as
 							// it is wide uses the 3-tile image and gets at most +20.
-							screenRatios = 3;
+							aspectRatio = 3;
 						}
-						if (screenRatios <= 0)
+						if (aspectRatio <= 0)
 						{
-							screenRatios = 1;
+							aspectRatio = 1;
 						}
-						bitmapConfigString = "1x" + screenRatios.ToString();
+						bitmapConfigString = "1x" + aspectRatio.ToString();
 					}
 					else
 					{
-						screenRatios = (int)(width / height);
-						if (screenRatios > 3)
+						aspectRatio = (int)(width / height);
+						if (aspectRatio > 3)
 						{
-							screenRatios = 3;
+							aspectRatio = 3;
 						}
-						if (screenRatios <= 0)
+						if (aspectRatio <= 0)
 						{
-							screenRatios = 1;
+							aspectRatio = 1;
 						}
-						bitmapConfigString = screenRatios.ToString() + "x1";
+						bitmapConfigString = aspectRatio.ToString() + "x1";
 					}
 
 					break;
@@ -696,10 +695,10 @@ namespace GP
 			}
 
 			// Only multi-tile rectangles earn the bonus. Each extra tile adds 10, so a "1x3" block
-			// adds 20. Circle and pyramid leave screenRatios at 0.
-			if (screenRatios > 1)
+			// adds 20. Circle and pyramid leave aspectRatio at 0.
+			if (aspectRatio > 1)
 			{
-				score = score + ((screenRatios - 1)*10);
+				score = score + ((aspectRatio - 1)*10);
 			}
 
 			return bitmapConfigString;

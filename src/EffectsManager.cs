@@ -59,7 +59,7 @@ namespace GP
 
         //the sets of particle effects
         ParticleEffect SmokePuffEffect;
-        List<ParticleEffect> _particleEffectsServices;
+        List<ParticleEffect> _particleEffects;
         Dictionary<ParticleEffectType, int> _particleEffectsIndex;//lookup table
 
 
@@ -157,8 +157,8 @@ namespace GP
             _spriteBatch = new SpriteBatch(GraphicsDevice);
 
             //set up Mercury particle effects list and their lookup tables         
-            _particleEffectsServices = new List<ParticleEffect>();
-            // Maps each loaded ParticleEffectType to its position in _particleEffectsServices;
+            _particleEffects = new List<ParticleEffect>();
+            // Maps each loaded ParticleEffectType to its position in _particleEffects;
             // types not loaded in this mode have no entry, and CreateParticleEffect ignores them.
             _particleEffectsIndex = new Dictionary<ParticleEffectType, int>();
 
@@ -180,7 +180,7 @@ namespace GP
                         string path = @"Emitters\" + type;
                         ParticleEffect pe = _contentManager.Load<ParticleEffect>(path);
                         pe.Initialise();
-                        _particleEffectsServices.Add(pe);
+                        _particleEffects.Add(pe);
                         _particleEffectsIndex.Add((ParticleEffectType)i, counter);
                         counter++;
                     }
@@ -199,7 +199,7 @@ namespace GP
                         string path = @"Emitters\" + type;
                         ParticleEffect pe = _contentManager.Load<ParticleEffect>(path);
                         pe.Initialise();
-                        _particleEffectsServices.Add(pe);
+                        _particleEffects.Add(pe);
                         _particleEffectsIndex.Add((ParticleEffectType)i, counter);
                         counter++;
                     }
@@ -214,7 +214,7 @@ namespace GP
 
             // Effects were already initialised after loading; running it again after LoadContent
             // re-applies setup once their textures are present.
-            foreach (ParticleEffect p in _particleEffectsServices)
+            foreach (ParticleEffect p in _particleEffects)
             {
                 p.LoadContent(_contentManager);
                 p.Initialise();
@@ -277,7 +277,7 @@ namespace GP
 
 
             //update each Mercury effect
-            foreach (ParticleEffect p in _particleEffectsServices)
+            foreach (ParticleEffect p in _particleEffects)
             {
                 //Mercury's Update method must accept elapsedTime as a float in seconds
                 p.Update(elapsedTime);
@@ -321,7 +321,7 @@ namespace GP
 
             // Gameplay effects are drawn in world space through the camera, except the effect
             // named "SparksNoCamera" and all menu effects, which are drawn in screen space.
-            foreach (ParticleEffect p in _particleEffectsServices)
+            foreach (ParticleEffect p in _particleEffects)
             {
                 if (_modeIsGameplay == false || p.Name == "SparksNoCamera")
                 {
@@ -390,7 +390,7 @@ namespace GP
         public void DeleteAllEffects()
         {
             //kill any persistent Mercury effects
-            foreach (ParticleEffect p in _particleEffectsServices)
+            foreach (ParticleEffect p in _particleEffects)
             {
                 // Stops the live Mercury particles too, not only the manager's own lists.
                 p.Terminate();
@@ -437,9 +437,7 @@ namespace GP
         {
             // A 200 second life makes this effectively permanent until DeleteEffect_Highlight is
             // called. A pulse rate of 3.5 rad/s gives a period of 2π/3.5, about 1.8 s.
-            int spotOnList = AddHighlight(rect, 3.5f, 200, 0.3f, Color.Red, desc, descLoc);
-
-            return spotOnList;
+            return AddHighlight(rect, 3.5f, 200, 0.3f, Color.Red, desc, descLoc);
         }
 
         /// <summary>
@@ -582,7 +580,7 @@ namespace GP
                 //find the index in the effects list
                 int index = _particleEffectsIndex[particleEffectType];
                 //trigger the effect at the origin
-                _particleEffectsServices[index].Trigger(origin);
+                _particleEffects[index].Trigger(origin);
             }
         }
 
@@ -975,41 +973,41 @@ namespace GP
         {
             for (int i = 0; i < _textList.Count; i++)
             {
-                TextData obj = _textList[i];
+                TextData textData = _textList[i];
 
-                if (obj.isActive == true)
+                if (textData.isActive == true)
                 {
                     //update age
-                    obj.currentAge += elapsedTime;
+                    textData.currentAge += elapsedTime;
                     // Strictly greater, so a text lives one frame past maxAge when it hits
                     // exactly.
-                    if (obj.currentAge > obj.maxAge)
+                    if (textData.currentAge > textData.maxAge)
                     {
-                        obj.isActive = false;
+                        textData.isActive = false;
                     }
                     else
                     {
                         //modify position if needed
-                        float lifeFraction = obj.currentAge / obj.maxAge;
+                        float lifeFraction = textData.currentAge / textData.maxAge;
 
                         //move position
-                        if (obj.speed != 0)
+                        if (textData.speed != 0)
                         {
                             // Movement is frame-rate independent: speed units per second along
                             // direction.
-                            Vector2 traveled = obj.speed * obj.direction;
-                            obj.currentPosition += traveled * elapsedTime;
+                            Vector2 traveled = textData.speed * textData.direction;
+                            textData.currentPosition += traveled * elapsedTime;
                         }
 
                         //enlarge scale as the effect progresses
-                        obj.currentScale = obj.startScale + obj.maxExtraScale * lifeFraction;
+                        textData.currentScale = textData.startScale + textData.maxExtraScale * lifeFraction;
 
                         //modify alpha so it fades over time (also relative to the effect's life)
                         //fade out faster at first, than slightly slower near the end (exponential, the lifeFraction)
-                        obj.color.A = (byte)(255 - 255 * (float)(Math.Pow(lifeFraction, 2)));      //fades over time for text+sprites
-                        obj.shadowColor.A = (byte)(255 - 255 * (float)(Math.Pow(lifeFraction, 2))); //fades over time for text+sprites
+                        textData.color.A = (byte)(255 - 255 * (float)(Math.Pow(lifeFraction, 2)));      //fades over time for text+sprites
+                        textData.shadowColor.A = (byte)(255 - 255 * (float)(Math.Pow(lifeFraction, 2))); //fades over time for text+sprites
                     }
-                    _textList[i] = obj;
+                    _textList[i] = textData;
                 }
             }
         }
@@ -1021,41 +1019,41 @@ namespace GP
         {
             for (int i = 0; i < _highlightList.Count; i++)
             {
-                HighlightData obj = _highlightList[i];
+                HighlightData highlightData = _highlightList[i];
 
-                if (obj.isActive == true)
+                if (highlightData.isActive == true)
                 {
                     //update age
-                    obj.currentAge += elapsedTime;
+                    highlightData.currentAge += elapsedTime;
                     // Expiry waits until the pulse is near its peak (above 0.9), where alpha is
                     // lowest, so the highlight disappears when it is faintest rather than
                     // mid-flash.
-                    if (obj.currentAge > obj.maxAge && obj.pulse > 0.9f)
+                    if (highlightData.currentAge > highlightData.maxAge && highlightData.pulse > 0.9f)
                     {
-                        obj.isActive = false;
+                        highlightData.isActive = false;
                     }
                     else
                     {
                         // Requested deletion obeys the same low-alpha gate, so it can lag by up to
                         // one pulse period.
-                        if (obj.deletionIsRequested && obj.pulse > 0.9f)
+                        if (highlightData.deletionIsRequested && highlightData.pulse > 0.9f)
                         {
-                            obj.isActive = false;
+                            highlightData.isActive = false;
                         }
                         else
                         {
                             // The pulse is 0 to 1 from the cosine: 1 at age 0, so on the first
                             // frame a new highlight passes the 0.9 test if deletion is already
                             // requested.
-                            obj.pulse = (float)((Math.Cos(obj.currentAge * obj.pulseFreq) + 1) / 2);
-                            obj.currentScale = 1 + obj.maxExtraScale * obj.pulse;
+                            highlightData.pulse = (float)((Math.Cos(highlightData.currentAge * highlightData.pulseFreq) + 1) / 2);
+                            highlightData.currentScale = 1 + highlightData.maxExtraScale * highlightData.pulse;
 
                             //modulate alpha and shadow alpha
-                            obj.color.A = (byte)MathHelper.Lerp(255, 10, obj.pulse);
-                            obj.shadowColor.A = (byte)MathHelper.Lerp(255, 10, obj.pulse);
+                            highlightData.color.A = (byte)MathHelper.Lerp(255, 10, highlightData.pulse);
+                            highlightData.shadowColor.A = (byte)MathHelper.Lerp(255, 10, highlightData.pulse);
                         }
                     }
-                    _highlightList[i] = obj;
+                    _highlightList[i] = highlightData;
                 }
             }
         }
@@ -1068,41 +1066,41 @@ namespace GP
             // Walks backwards, but nothing is removed, so the order has no effect.
             for (int i = _particleListForExplosions.Count - 1; i >= 0; i--)
             {
-                ParticleData obj = _particleListForExplosions[i];
+                ParticleData particleData = _particleListForExplosions[i];
 
-                if (obj.isActive == true)
+                if (particleData.isActive == true)
                 {
                     //update age
-                    obj.currentAge += elapsedTime;
-                    if (obj.currentAge > obj.maxAge)
+                    particleData.currentAge += elapsedTime;
+                    if (particleData.currentAge > particleData.maxAge)
                     {
-                        obj.isActive = false;
+                        particleData.isActive = false;
                     }
                     else
                     {
                         //modify position
-                        float ratioComplete = obj.currentAge / obj.maxAge;
+                        float ratioComplete = particleData.currentAge / particleData.maxAge;
                         // Position is p0 + d·t + ½·a·t² with t the life fraction 0..1, so the
                         // total travel is d·(1 - 0.025), no matter what maxAge is.
-                        obj.currentPosition = 0.5f * obj.accelaration * ratioComplete * ratioComplete + obj.direction * ratioComplete + obj.orginalPosition;
+                        particleData.currentPosition = 0.5f * particleData.accelaration * ratioComplete * ratioComplete + particleData.direction * ratioComplete + particleData.orginalPosition;
 
                         //modify alpha                        
                         float alpha = 1 - ratioComplete;
                         // A float alpha from 1 down to 0, fading linearly over the life.
-                        obj.modColor = new Color(obj.modColor.R, obj.modColor.G, obj.modColor.B, alpha);
+                        particleData.modColor = new Color(particleData.modColor.R, particleData.modColor.G, particleData.modColor.B, alpha);
 
                         //modify scale with a simple formula
                         //basically the distance from the centre of the explosion
                         //as opposed to the age of the particle
-                        Vector2 local = obj.currentPosition - obj.orginalPosition;
+                        Vector2 local = particleData.currentPosition - particleData.orginalPosition;
                         float distanceFromCentre = local.Length();
 
                         float explosionTotalSize = 50 + distanceFromCentre;
                         // Scale grows with distance: 50/200 = 0.25 at the centre, 0.75 at 100
                         // units out.
-                        obj.scaling = explosionTotalSize / 200f; //edited for explosion of size 200pixels
+                        particleData.scaling = explosionTotalSize / 200f; //edited for explosion of size 200pixels
                     }
-                    _particleListForExplosions[i] = obj;
+                    _particleListForExplosions[i] = particleData;
                 }
             }
         }
