@@ -622,8 +622,6 @@ namespace GP
          
             float dt = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            KeyboardState keyboardState = input.CurrentKeyboardStates[(int)playerIndex];
-
             GamePadState gamePadState = input.CurrentGamePadStates[(int)playerIndex];
 
             // The game pauses either if the user presses the pause button, or if

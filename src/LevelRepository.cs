@@ -367,8 +367,8 @@ namespace GP
         {
             // Medals needed go up by 7 for every 10 levels: levels 1-10 need 0, 11-20 need 7,
             // 21-30 need 14, 31-40 need 21 and 41 needs 28. Level 40 is set apart at 39.
-            int modValue = (levelNumber - 1) / 10;
-            int retValue = modValue * 7;
+            int levelGroup = (levelNumber - 1) / 10;
+            int retValue = levelGroup * 7;
 
             if (levelNumber == 40)
                 retValue = 39;
@@ -440,7 +440,7 @@ namespace GP
 
                 // This relies on the enum order putting every medal value at or above
                 // Completed_Gold.
-                if ((int)levelCompletionStatus < (int)LevelCompletionStatus.Completed_Gold)
+                if (levelCompletionStatus < LevelCompletionStatus.Completed_Gold)
                 {
                     return (false);
                 }
@@ -462,7 +462,7 @@ namespace GP
 
                 // Counts one medal per level at Completed_Bronze or above in the enum order,
                 // whatever the medal colour.
-                if ((int)levelCompletionStatus >= (int)LevelCompletionStatus.Completed_Bronze)
+                if (levelCompletionStatus >= LevelCompletionStatus.Completed_Bronze)
                 {
                     retValue++;
                 }
@@ -738,7 +738,7 @@ namespace GP
 
             try
             {
-                _sharedSaveDevice.Save(_highScoresFilename, new SaveAction(AMethodThatNeedsAStreamWriter));
+                _sharedSaveDevice.Save(_highScoresFilename, new SaveAction(WriteHighScoreData));
             }
             catch
             {
@@ -771,7 +771,7 @@ namespace GP
                 // Load replaces _highScoreData through the reader callback. Options are copied
                 // back only after a load that worked. A file that cannot be read is left as it
                 // is and the defaults are used; a bad file is replaced by the defaults.
-                _sharedSaveDevice.Load(_highScoresFilename, new LoadAction(AMethodThatNeedsAStreamReader));
+                _sharedSaveDevice.Load(_highScoresFilename, new LoadAction(ReadHighScoreData));
 
                 //reset switches back again
                 _audioManager.MusicVolume = _highScoreData.MusicVolume;
@@ -825,14 +825,14 @@ namespace GP
 
         #region Streaming file load/save methods
 
-        void AMethodThatNeedsAStreamWriter(StreamWriter writer)
+        void WriteHighScoreData(StreamWriter writer)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(HighScoreData));
             serializer.Serialize(writer.BaseStream, _highScoreData);
         }
 
 
-        void AMethodThatNeedsAStreamReader(StreamReader reader)
+        void ReadHighScoreData(StreamReader reader)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(HighScoreData));
             _highScoreData = (HighScoreData)serializer.Deserialize(reader.BaseStream);

@@ -566,7 +566,6 @@ namespace GP
 
             // Create small target texture for a focus on the gerbil.
             int tx = width / 3;
-            int ty = height / 3;
             // Both sides use a third of the width, so the target is square. For example, a
             // 1280x720 back buffer gives 426x426.
             this._offscreenRenderTarget = new RenderTarget2D(this.GraphicsDevice, tx, tx, false, format, DepthFormat.None);
@@ -770,8 +769,6 @@ namespace GP
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            float timeElapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
-
             // GP: Draw the interstitial background.
             this.DrawInterStitial(0xff);
 

@@ -37,7 +37,7 @@ namespace GP.Audio
                 }
                 // The 0 to 100 setting is mapped to 0.0 to 1.0. This is a global SoundEffect
                 // setting, so it changes every effect, including ones already playing.
-                SoundEffect.MasterVolume = (float)_effectsVolume / 100f;
+                SoundEffect.MasterVolume = _effectsVolume / 100f;
             }
         }
 
@@ -61,7 +61,7 @@ namespace GP.Audio
                 }
                 // Setting this during a fade changes the live volume, but the fade still ends by
                 // restoring the volume it saved when it began.
-                MediaPlayer.Volume = (float)_musicVolume / 100f;
+                MediaPlayer.Volume = _musicVolume / 100f;
             }
         }
 
