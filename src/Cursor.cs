@@ -133,68 +133,68 @@ namespace GP
             if (_enableDiagnostics == true)
             {
                 //one line above 'current position'
-                Vector2 z = new Vector2(_position.X + 10, _position.Y - 10);
+                Vector2 textPosition = new Vector2(_position.X + 10, _position.Y - 10);
                 //one pixel right down(so we can SHADOW the text)
-                Vector2 y = new Vector2(z.X + 1, z.Y + 1);
+                Vector2 shadowPosition = new Vector2(textPosition.X + 1, textPosition.Y + 1);
 
                 //position on screen is..
                 string s = string.Format("Screen({0},{1})", (int)_position.X, (int)_position.Y);
-                spriteBatch.DrawString(spriteFont, s, y, Color.Black);
-                spriteBatch.DrawString(spriteFont, s, z, Color.White);
+                spriteBatch.DrawString(spriteFont, s, shadowPosition, Color.Black);
+                spriteBatch.DrawString(spriteFont, s, textPosition, Color.White);
 
                 //position in world is..
-                z.Y -= 20;
-                y.Y -= 20;
+                textPosition.Y -= 20;
+                shadowPosition.Y -= 20;
                 s = string.Format("World({0},{1})", (int)PositionWorld.X, (int)PositionWorld.Y);
-                spriteBatch.DrawString(spriteFont, s, y, Color.Black);
-                spriteBatch.DrawString(spriteFont, s, z, Color.White);                
+                spriteBatch.DrawString(spriteFont, s, shadowPosition, Color.Black);
+                spriteBatch.DrawString(spriteFont, s, textPosition, Color.White);                
 
                 //zoom function is..
-                z.Y -= 20;
-                y.Y -= 20;
+                textPosition.Y -= 20;
+                shadowPosition.Y -= 20;
                 // Needs Load to have run first, since _camera is fetched there.
                 s = string.Format("Camera Zoom {0}", _camera.Zoom);                
-                spriteBatch.DrawString(spriteFont, s, y, Color.Black);
-                spriteBatch.DrawString(spriteFont, s, z, Color.White);
+                spriteBatch.DrawString(spriteFont, s, shadowPosition, Color.Black);
+                spriteBatch.DrawString(spriteFont, s, textPosition, Color.White);
 
                 //stick1 is..
-                z.Y -= 20;
-                y.Y -= 20;
+                textPosition.Y -= 20;
+                shadowPosition.Y -= 20;
                 s = string.Format("Thumbstick basic: {0}", this._thumbstickMovementBasic);
-                spriteBatch.DrawString(spriteFont, s, y, Color.Black);
-                spriteBatch.DrawString(spriteFont, s, z, Color.White);
+                spriteBatch.DrawString(spriteFont, s, shadowPosition, Color.Black);
+                spriteBatch.DrawString(spriteFont, s, textPosition, Color.White);
 
                 //stick2 is
-                z.Y -= 20;
-                y.Y -= 20;
+                textPosition.Y -= 20;
+                shadowPosition.Y -= 20;
                 s = string.Format("Thumbstick curved: {0}", this._thumbstickMovementPowerCurved);
-                spriteBatch.DrawString(spriteFont, s, y, Color.Black);
-                spriteBatch.DrawString(spriteFont, s, z, Color.White);
+                spriteBatch.DrawString(spriteFont, s, shadowPosition, Color.Black);
+                spriteBatch.DrawString(spriteFont, s, textPosition, Color.White);
 
                 //boost is           
-                z.Y -= 20;
-                y.Y -= 20;
+                textPosition.Y -= 20;
+                shadowPosition.Y -= 20;
                 s = string.Format("Speed boost: {0}", this._speedBoost);
-                spriteBatch.DrawString(spriteFont, s, y, Color.Black);
-                spriteBatch.DrawString(spriteFont, s, z, Color.White);
+                spriteBatch.DrawString(spriteFont, s, shadowPosition, Color.Black);
+                spriteBatch.DrawString(spriteFont, s, textPosition, Color.White);
 
                 // Mode line only exists on gameplay screens; other screens have no cursor mode.
                 if (_gameplayScreen != null)
                 {
-                    Color bgColor;
+                    Color modeColor;
                     switch (this._gameplayScreen.CursorMode)
                     {
-                        case CursorMode.Cursor: bgColor = Color.Green; break;
-                        case CursorMode.Rope: bgColor = Color.Blue; break;
-                        case CursorMode.Slingshot: bgColor = Color.Red; break;
-                        default: bgColor = Color.Yellow; break;
+                        case CursorMode.Cursor: modeColor = Color.Green; break;
+                        case CursorMode.Rope: modeColor = Color.Blue; break;
+                        case CursorMode.Slingshot: modeColor = Color.Red; break;
+                        default: modeColor = Color.Yellow; break;
                     }
                     
-                    z.Y -= 20;
-                    y.Y -= 20;
+                    textPosition.Y -= 20;
+                    shadowPosition.Y -= 20;
                     s = string.Format("Mode: {0}", this._gameplayScreen.CursorMode);
-                    spriteBatch.DrawString(spriteFont, s, y, Color.Black);
-                    spriteBatch.DrawString(spriteFont, s, z, bgColor);
+                    spriteBatch.DrawString(spriteFont, s, shadowPosition, Color.Black);
+                    spriteBatch.DrawString(spriteFont, s, textPosition, modeColor);
                 }
             }
 

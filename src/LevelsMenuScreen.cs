@@ -222,15 +222,15 @@ namespace GP
             }
 
             //premade levels panel
-            Ground groundPanelLeft = new Ground("GroundPanelLeft", 394, 494, 640, 400,
+            Ground groundPanel = new Ground("GroundPanelLeft", 394, 494, 640, 400,
                 false, false, true, 1f, 0.2f, Color.White, Color.White, Color.White, PhysicsSimulator, this, ScreenManager, CollisionCategory.All, false);
-            groundPanelLeft.Load(null, null);
-            _actors.Add(groundPanelLeft);
+            groundPanel.Load(null, null);
+            _actors.Add(groundPanel);
 
-            groundPanelLeft = new Ground("GroundPanelRight", 972, 464, 478, 400,
+            groundPanel = new Ground("GroundPanelRight", 972, 464, 478, 400,
                 false, false, true, 1f, 0.2f, Color.White, Color.White, Color.White, PhysicsSimulator, this, ScreenManager, CollisionCategory.All, false);
-            groundPanelLeft.Load(null, null);
-            _actors.Add(groundPanelLeft);
+            groundPanel.Load(null, null);
+            _actors.Add(groundPanel);
 
             // Start on the last played level: level n is entry n-1. A value of 0 gives -1 and is
             // raised to 0. The upper clamp to Count-2 keeps the selection off Back.
@@ -523,16 +523,16 @@ namespace GP
             // never in range.
             int levelsPerPage = 10;
 
-            int startLevelFloat = _selectedEntry / levelsPerPage;
+            int startPage = _selectedEntry / levelsPerPage;
             // When Back is selected and its index is a multiple of ten, its own page would be
             // empty, so the page before is shown. With 20 levels, Back at 20 gives page 2, which
             // becomes page 1, entries 10-19. With Back at 25, page 2 shows 20-24.
             if ( (_selectedEntry == MenuEntries.Count-1) && ( (_selectedEntry % levelsPerPage) == 0 ))
-                startLevelFloat -= 1;
+                startPage -= 1;
 
             // A start of -10 arises only when Back is entry 0 and there are no levels; it is
             // clamped to 0 below.
-            startLevel = startLevelFloat * levelsPerPage;
+            startLevel = startPage * levelsPerPage;
             endLevel = startLevel + levelsPerPage;
 
             //border cases

@@ -95,7 +95,7 @@ namespace GP
         {
             base.LoadContent();
 
-            _bomb2 = _screenManager.ContentManager.Load<Texture2D>("Content/Textures/Menus/BombArt");
+            _bombTexture = _screenManager.ContentManager.Load<Texture2D>("Content/Textures/Menus/BombArt");
 
             Ground actor;
             // Placed at (1148, 154), written as a base plus an offset: 1204 - 56 and 146 + 8.
@@ -396,7 +396,6 @@ namespace GP
 
         public override void Draw(GameTime gameTime)
         {
-            float time = (float)gameTime.ElapsedGameTime.TotalSeconds;
             base.Draw(gameTime);
         }
 
@@ -427,7 +426,7 @@ namespace GP
             {
                 Sprite bombSprite;
                 bombSprite = new Sprite("bomb", ExpressionState.None, 1165, 135, 0.55f, this, _screenManager);
-                bombSprite.Load(_bomb2, null, AppearanceType.Bounce);
+                bombSprite.Load(_bombTexture, null, AppearanceType.Bounce);
                 bombSprite.IsVisible = true;
                 _actorsForeground.Add(bombSprite);
                 // Stop bomb test
@@ -448,7 +447,6 @@ namespace GP
                 if ((_fuseRemaining >= 0.8f) && (_emitterTriggerTimer <= 0f))
                 {
                     Vector2 position;
-                    Vector2 offset;
                     Vector2 staticValueAdjust;
                     float fuseLengthPercentageRemaining;
                     float progress;
@@ -477,7 +475,7 @@ namespace GP
         }
         #endregion
         #region Fuse Members
-        Texture2D _bomb2;
+        Texture2D _bombTexture;
         float _bombAppearanceTimer;
         float _fuseRemaining;
         float _fuseTotal;

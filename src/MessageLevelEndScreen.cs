@@ -639,7 +639,6 @@ namespace GP
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             SpriteFont font = ScreenManager.SpriteFonts.MenuSpriteFont;
-            SpriteFont LEDfont = ScreenManager.SpriteFonts.LEDSpriteFont;
             
             // Dividing the alpha by five gives only a light darkening of the game behind the
             // popup.

@@ -179,13 +179,13 @@ namespace GP
             // This flag means a compose attempt was allowed. It stays true even when the Guide is
             // already open or the call throws. The sign-in box appears only when nobody is signed
             // in or the player cannot send messages.
-            bool successfulShowCompleteMessage = false;
+            bool successfulShowComposeMessage = false;
             if (SignedInGamer.SignedInGamers.Count > 0)
             {
                 // Can the current signed in user send a message?
                 if (MainMenuScreen.CanPlayerSendAMessage(e.PlayerIndex))
                 {
-                    successfulShowCompleteMessage = true;
+                    successfulShowComposeMessage = true;
                     // Nothing is shown while the Guide is open. Any exception from the call is
                     // swallowed, and no message box follows in that case.
                     if (!Guide.IsVisible)
@@ -200,7 +200,7 @@ namespace GP
                 }
             }
             
-            if (!successfulShowCompleteMessage)
+            if (!successfulShowComposeMessage)
             {
                 // Cannot send a message using the current signed in user
                 // Prompt the user with a message box to sign in
