@@ -16,9 +16,9 @@ namespace GP
                                              ref Vector2 scale)
         {
             float timeElapsed = totalTime - timeRemaining;
-            float invert = totalTime / 7f;
+            float stepTime = totalTime / 7f;
 
-            int n = (int)(timeElapsed / invert);
+            int n = (int)(timeElapsed / stepTime);
 
             if (n <= 1)
             {

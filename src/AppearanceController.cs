@@ -60,7 +60,7 @@ namespace GP
         {
             // Fade moves by elapsedTime * _fadeSpeed per update, so with a fade time of 0.5s the
             // speed is 2 and a full fade takes half a second.
-            float modifier = (float)elapsedTime * _fadeSpeed;
+            float modifier = elapsedTime * _fadeSpeed;
             if (_isActive == true)
             {
                 _fade = Math.Min(_fade + modifier, 1);
@@ -77,9 +77,9 @@ namespace GP
             {
                 // The curve maps fade in [0,1] to a scale factor, so at fade 0.5 with a curve
                 // value of 0.8 and a maximum of (2,2) the scale is (1.6,1.6).
-                float modifier2 = _curve.Evaluate(_fade);
+                float scaleFactor = _curve.Evaluate(_fade);
 
-                _scale = new Vector2(modifier2 * _scaleMaximum.X, modifier2 * _scaleMaximum.Y);
+                _scale = new Vector2(scaleFactor * _scaleMaximum.X, scaleFactor * _scaleMaximum.Y);
             }
         }
 

@@ -58,9 +58,7 @@ namespace GP
         /// </summary>
         public CustomProperty clone()
         {
-            CustomProperty  c = new CustomProperty(name, value, type, description);
-
-            return c;
+            return new CustomProperty(name, value, type, description);
             
         } //end clone
 

@@ -31,7 +31,7 @@ namespace GP
         /// <summary>
         /// Only the argument count is kept, not the arguments themselves.
         /// </summary>
-        static int _args; 
+        static int _argsCount; 
         /// <summary>
         /// This is a static copy of Services, set at the end of the constructor; code that reads
         /// Game1.GameServices earlier gets null.
@@ -63,9 +63,9 @@ namespace GP
             get { return (_levelFilename); }
         }
 
-        public static int Args
+        public static int ArgsCount
         {
-            get { return (_args); }
+            get { return (_argsCount); }
         }
 
         public static GameServiceContainer GameServices
@@ -93,7 +93,7 @@ namespace GP
             _levelFilename = filename;
             // These are stored statically so the rest of the game can read them through Game1
             // without an instance.
-            _args = argsCount;
+            _argsCount = argsCount;
 
             
             //screen manager all screens

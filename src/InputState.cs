@@ -249,10 +249,8 @@ namespace GP
 
                 // Unlike the press helpers, this reads one given player only and has no
                 // auto-repeat.
-                bool result = (CurrentGamePadStates[i].IsButtonUp(button) &&
-                                LastGamePadStates[i].IsButtonDown(button));
-
-                return result;
+                return (CurrentGamePadStates[i].IsButtonUp(button) &&
+                        LastGamePadStates[i].IsButtonDown(button));
             }
 
         /// <summary>
@@ -264,9 +262,7 @@ namespace GP
             int index = (int)controllingPlayer;
 
             // True from the second frame of a hold. The frame of the press itself gives false.
-            bool result = (CurrentGamePadStates[index].IsButtonDown(button) && LastGamePadStates[index].IsButtonDown(button));
-
-            return result;
+            return (CurrentGamePadStates[index].IsButtonDown(button) && LastGamePadStates[index].IsButtonDown(button));
         }
 
         public bool IsKeyHeld(Keys key, PlayerIndex controllingPlayer)
@@ -274,9 +270,7 @@ namespace GP
             // Read input from the specified player.
             int index = (int)controllingPlayer;
 
-            bool result = (CurrentKeyboardStates[index].IsKeyDown(key) && LastKeyboardStates[index].IsKeyDown(key));
-
-            return result;
+            return (CurrentKeyboardStates[index].IsKeyDown(key) && LastKeyboardStates[index].IsKeyDown(key));
         }
 
         /// <summary>

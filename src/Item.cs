@@ -32,8 +32,8 @@ namespace GP
     /// </summary>
     public static bool BeginsWithComment(Item item)
     {
-      string temp = item.Name;
-      if (temp.Length > 7 && temp.Substring(0, 7).ToLower() == "comment")
+      string name = item.Name;
+      if (name.Length > 7 && name.Substring(0, 7).ToLower() == "comment")
           return true;
       return false;
     }

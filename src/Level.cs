@@ -65,8 +65,8 @@ namespace GP
       // a static “constructor” to initialize a level from a file
     public static bool BeginsWithComment(Layer layer)
     {
-      string temp = layer.Name;
-      if (temp.Length > 7 && temp.Substring(0, 7).ToLower() == "comment")
+      string name = layer.Name;
+      if (name.Length > 7 && name.Substring(0, 7).ToLower() == "comment")
           return true;
       return false;
     }

@@ -149,17 +149,17 @@ namespace GP
             float labelGrow = 0.2f * _selectionFade;
 
             float scale;
-            float origin;
-            float size;
+            float panelIconAlpha;
+            float panelIconScale;
             Vector2 center;
 
-            // Medal icons are drawn larger and at a different offset. Here "origin" is the alpha
-            // factor for the panel icon and "size" is its scale, not a sprite origin.
+            // Medal icons are drawn larger and at a different offset. Here "panelIconAlpha" is the
+            // alpha factor for the panel icon and "panelIconScale" is its scale.
             if (status == LevelCompletionStatus.Completed_Bronze || status == LevelCompletionStatus.Completed_Silver || status == LevelCompletionStatus.Completed_Gold)
             {
                 scale = 0.45f;
-                size = 1.5f;
-                origin = 0.7f;
+                panelIconScale = 1.5f;
+                panelIconAlpha = 0.7f;
                 scale *= (1.0f + labelGrow);
           
                 // The sprite origin depends on the measured title width, so the icon's placement
@@ -169,8 +169,8 @@ namespace GP
             else
             {
                 scale = 0.3f;
-                size = 1.0f;
-                origin = 0.5f;
+                panelIconScale = 1.0f;
+                panelIconAlpha = 0.5f;
                 scale *= (1.0f + labelGrow);
             
                 center = new Vector2(sf.MeasureString(this._text).X / 2.0f * scale + 55, -35);
@@ -195,14 +195,14 @@ namespace GP
                 Color iconColor = Color.White;
                 // Dims the panel icon. At alpha 255 this gives 178 for medals (x0.7) and 127
                 // otherwise (x0.5).
-                iconColor.A = (byte)(levelsMenuScreen.TransitionAlpha * origin);
+                iconColor.A = (byte)(levelsMenuScreen.TransitionAlpha * panelIconAlpha);
                 
                 // Centers the icon on the panel icon point, since the origin is half the texture
                 // size.
                 center = new Vector2(_icon.Width / 2, _icon.Height / 2);
 
                 levelsMenuScreen.ScreenManager.SpriteBatch.Draw(_icon, Dashboard.levelsMenu_PanelIcon, null, iconColor,
-                        0, center, size, SpriteEffects.None, 1.0f);
+                        0, center, panelIconScale, SpriteEffects.None, 1.0f);
                 
                 int lineSpacer = 40;
                 Vector2 pos = new Vector2(750, 290);
@@ -351,15 +351,15 @@ namespace GP
             line2_X = 400;
 
             Vector2 size = sf.MeasureString(line1) * _panelTextScale;
-            int wordsToUse = line1.Length;
+            int charsToUse = line1.Length;
             int count = 0;
 
             while (size.X > maxWidth)
             {
-                line1 = wholeMessage.Substring(0, wordsToUse - 1);
-                line2 = wholeMessage.Substring(wordsToUse - 1);
+                line1 = wholeMessage.Substring(0, charsToUse - 1);
+                line2 = wholeMessage.Substring(charsToUse - 1);
                 size = sf.MeasureString(line1) * _panelTextScale;
-                wordsToUse = line1.Length;
+                charsToUse = line1.Length;
                 count++;
 
                 if (count > 100) //safety!

@@ -20,7 +20,7 @@ namespace GP
         protected Rectangle _rectDisplay;
 
         //temp variable
-        protected Vector2 _tp;
+        protected Vector2 _trackingPosition;
 
         #endregion
 
@@ -46,10 +46,10 @@ namespace GP
 
         public void UpdateTrackingPosition(Vector2 trackingPosition)
         {
-            _tp = trackingPosition;
+            _trackingPosition = trackingPosition;
 
             //check visibility, hidden when inside the trigger area or below it
-            if (_rectTrigger.Contains(trackingPosition) || _tp.Y >= _rectTrigger.Bottom)
+            if (_rectTrigger.Contains(trackingPosition) || _trackingPosition.Y >= _rectTrigger.Bottom)
             {
                 _markerIsVisible = false;
             }
@@ -59,22 +59,22 @@ namespace GP
             }
 
             //figure out where the target is in our grid
-            if (_tp.Y <= _rectTrigger.Top && _tp.X <= _rectTrigger.Left)
+            if (_trackingPosition.Y <= _rectTrigger.Top && _trackingPosition.X <= _rectTrigger.Left)
             {
                 _markerPosition.X = _rectDisplay.Left;
                 _markerPosition.Y = _rectDisplay.Top;
                 _markerRotation = MathHelper.ToRadians(-45);
                 return;
             }
-            if (_tp.Y <= _rectTrigger.Top && _tp.X >= _rectTrigger.Left && _tp.X <= _rectTrigger.Right)
+            if (_trackingPosition.Y <= _rectTrigger.Top && _trackingPosition.X >= _rectTrigger.Left && _trackingPosition.X <= _rectTrigger.Right)
             {
                 // The tracked X is scaled from the trigger's X range into the display's.
-                _markerPosition.X = _rectDisplay.Left + (_tp.X - _rectTrigger.Left) * _rectDisplay.Width / _rectTrigger.Width;
+                _markerPosition.X = _rectDisplay.Left + (_trackingPosition.X - _rectTrigger.Left) * _rectDisplay.Width / _rectTrigger.Width;
                 _markerPosition.Y = _rectDisplay.Top;
                 _markerRotation = MathHelper.ToRadians(0);
                 return;
             }
-            if (_tp.Y <= _rectTrigger.Top && _tp.X >= _rectTrigger.Right)
+            if (_trackingPosition.Y <= _rectTrigger.Top && _trackingPosition.X >= _rectTrigger.Right)
             {
                 _markerPosition.X = _rectDisplay.Right;
                 _markerPosition.Y = _rectDisplay.Top;
@@ -84,17 +84,17 @@ namespace GP
 
             // A position below the trigger's Bottom matches none of the branches, so the position
             // and rotation keep their last values, while the marker stays hidden.
-            if (_tp.Y >= _rectTrigger.Top && _tp.Y <= _rectTrigger.Bottom && _tp.X <= _rectTrigger.Left)
+            if (_trackingPosition.Y >= _rectTrigger.Top && _trackingPosition.Y <= _rectTrigger.Bottom && _trackingPosition.X <= _rectTrigger.Left)
             {
                 _markerPosition.X = _rectDisplay.Left;
-                _markerPosition.Y = _rectDisplay.Top + (_tp.Y - _rectTrigger.Top) * _rectDisplay.Height / _rectTrigger.Height;
+                _markerPosition.Y = _rectDisplay.Top + (_trackingPosition.Y - _rectTrigger.Top) * _rectDisplay.Height / _rectTrigger.Height;
                 _markerRotation = MathHelper.ToRadians(-90);
                 return;
             }
-            if (_tp.Y >= _rectTrigger.Top && _tp.Y <= _rectTrigger.Bottom && _tp.X >= _rectTrigger.Right)
+            if (_trackingPosition.Y >= _rectTrigger.Top && _trackingPosition.Y <= _rectTrigger.Bottom && _trackingPosition.X >= _rectTrigger.Right)
             {
                 _markerPosition.X = _rectDisplay.Right;
-                _markerPosition.Y = _rectDisplay.Top + (_tp.Y - _rectTrigger.Top) * _rectDisplay.Height / _rectTrigger.Height;
+                _markerPosition.Y = _rectDisplay.Top + (_trackingPosition.Y - _rectTrigger.Top) * _rectDisplay.Height / _rectTrigger.Height;
                 _markerRotation = MathHelper.ToRadians(90);
                 return;
             }

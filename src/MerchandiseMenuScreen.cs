@@ -142,8 +142,7 @@ namespace GP
                 // The block is 12 wider than the measured apostrophe. For example, a measured
                 // width of 10 gives a 22-wide block.
                 Vector2 measureSizeApostrophe = ScreenManager.SpriteFonts.MenuSpriteFontLargeWhite.MeasureString("'");
-                string tempApostrophe = "'";
-                char apostropheChar = tempApostrophe[0];
+                char apostropheChar = '\'';
                 // Starts at y -200, above the visible area, so it falls into view onto the ground
                 // panels.
                 Block blockApostrophe = new Block("Letter", 1135 , -200,
@@ -204,7 +203,7 @@ namespace GP
             // menu actors.
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, _camera.CameraMatrix);
 
-            float moveMultiplyMessageRight = 0.95f;
+            float messageScale = 0.95f;
             Color colorMessage = Color.Wheat;
             // Alpha falls as the transition advances. For example, at TransitionPosition 0.5,
             // Wheat's 255 alpha becomes 127; at 1 the message is invisible.
@@ -212,7 +211,7 @@ namespace GP
 
             // Drawn at 0.95 scale from (320, 260).
             spriteBatch.DrawString(fontMenu, message, new Vector2(320, 260), colorMessage,
-                0.0f, Vector2.Zero, moveMultiplyMessageRight, SpriteEffects.None, 0);
+                0.0f, Vector2.Zero, messageScale, SpriteEffects.None, 0);
 
             spriteBatch.End();
 

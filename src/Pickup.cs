@@ -157,7 +157,7 @@ namespace GP
         {
             if (_isActive && other.Body.IsGameplayRelevant)
             {
-                EffectsManager _fxManager = _screenManager.EffectsManager; 
+                EffectsManager fxManager = _screenManager.EffectsManager; 
 
            
                 //start: Effects
@@ -166,27 +166,27 @@ namespace GP
                 {
                     case PickupType.Bomb:
                         _screenManager.AudioManager.PlaySound(SoundItemID.Explosion, 1.0f, 0.0f, PositionPanForAudio);
-                        _fxManager.CreateParticleEffect(ParticleEffectType.Firework_01, Position);
+                        fxManager.CreateParticleEffect(ParticleEffectType.Firework_01, Position);
                         break;
 
                     case PickupType.Rope:
                         _screenManager.AudioManager.PlaySound(SoundItemID.RopeSnap, 1.0f, 0.0f, PositionPanForAudio);
-                        _fxManager.CreateParticleEffect(ParticleEffectType.Firework_01, Position);
+                        fxManager.CreateParticleEffect(ParticleEffectType.Firework_01, Position);
                         break;
 
                     case PickupType.Disintegrator:
                         _screenManager.AudioManager.PlaySound(SoundItemID.Disintegrate, 1.0f, 0.0f, PositionPanForAudio);
-                        _fxManager.CreateParticleEffect(ParticleEffectType.Firework_02, Position);
+                        fxManager.CreateParticleEffect(ParticleEffectType.Firework_02, Position);
                         break;
 
                     case PickupType.Gatling:
                         _screenManager.AudioManager.PlaySound(SoundItemID.Explosion, 1.0f, 0.0f, PositionPanForAudio);
-                        _fxManager.CreateParticleEffect(ParticleEffectType.Firework_02, Position);
+                        fxManager.CreateParticleEffect(ParticleEffectType.Firework_02, Position);
                         break;
 
                     case PickupType.Slingshot:
                         _screenManager.AudioManager.PlaySound(SoundItemID.RopeSnap, 1.0f, 0.0f, PositionPanForAudio);
-                        _fxManager.CreateParticleEffect(ParticleEffectType.Firework_01, Position);
+                        fxManager.CreateParticleEffect(ParticleEffectType.Firework_01, Position);
                         break;
 
                     // A type without an effect here is still added to the inventory, just

@@ -23,16 +23,16 @@ namespace GP
             // ExceptionGameXbox.
             if (System.Diagnostics.Debugger.IsAttached)
             {
-                using (Game1 Main = new Game1(newLevelName, args.Length))
-                    Main.Run();
+                using (Game1 game = new Game1(newLevelName, args.Length))
+                    game.Run();
             }
             else
             {
                 //catch all unexpected exceptions(only in retail builds)
                 try
                 {
-                    using (Game1 Main = new Game1(newLevelName, args.Length))
-                        Main.Run();
+                    using (Game1 game = new Game1(newLevelName, args.Length))
+                        game.Run();
                 }
                 catch (Exception ex)
                 {

@@ -100,26 +100,26 @@ namespace GP
                                                         int numberLevels, 
                                                         SurfaceFormat surface)
         {
-            int multiSampleType = device.PresentationParameters.MultiSampleCount;
+            int multiSampleCount = device.PresentationParameters.MultiSampleCount;
             SurfaceFormat supportedFormat;
             DepthFormat supportedDepthFormat;
             int supportedMultiSampleCount;
 
             GraphicsAdapter.DefaultAdapter.QueryRenderTargetFormat(device.GraphicsProfile, surface,
-                DepthFormat.None, multiSampleType, out supportedFormat, out supportedDepthFormat, out supportedMultiSampleCount);
+                DepthFormat.None, multiSampleCount, out supportedFormat, out supportedDepthFormat, out supportedMultiSampleCount);
             if (supportedFormat != surface)
             {
-                // The multisample type is only checked when the requested format is supported.
+                // The multisample count is only checked when the requested format is supported.
                 surface = device.DisplayMode.Format;
             }
-            else if (supportedMultiSampleCount != multiSampleType)
+            else if (supportedMultiSampleCount != multiSampleCount)
             {
-                multiSampleType = 0;
+                multiSampleCount = 0;
             }
             int width;
             int height;
             CheckTextureSize(device.PresentationParameters.BackBufferWidth, device.PresentationParameters.BackBufferHeight, out width, out height);
-            return new RenderTarget2D(device, width, height, numberLevels != 1, surface, DepthFormat.None, multiSampleType, RenderTargetUsage.DiscardContents);
+            return new RenderTarget2D(device, width, height, numberLevels != 1, surface, DepthFormat.None, multiSampleCount, RenderTargetUsage.DiscardContents);
         }
         public static bool CheckTextureSize(int width, int height, out int newwidth, out int newheight)
         {
@@ -184,9 +184,9 @@ namespace GP
                 // World to screen pixels through the camera, then divided by screen size to give
                 // the 0 to 1 range passed to the shader as center.
                 warpBubble.CenterScreenCoordsPixels = Vector2.Transform(warpBubble.CenterWorldCoords, _cameraMatrix);
-                float centerNormalizedX = ((float)warpBubble.CenterScreenCoordsPixels.X) / Game1.ScreenX;
-                float centerNormalizedY = ((float)warpBubble.CenterScreenCoordsPixels.Y) / Game1.ScreenY;
-                warpBubble.CenterScreenCoords0to1 = new Vector2((float)centerNormalizedX, (float)centerNormalizedY);
+                float centerNormalizedX = warpBubble.CenterScreenCoordsPixels.X / Game1.ScreenX;
+                float centerNormalizedY = warpBubble.CenterScreenCoordsPixels.Y / Game1.ScreenY;
+                warpBubble.CenterScreenCoords0to1 = new Vector2(centerNormalizedX, centerNormalizedY);
 
                 // WarpInstance is a struct, so the modified copy must be written back or the
                 // changes are lost.
